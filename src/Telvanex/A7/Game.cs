@@ -418,7 +418,7 @@ CandyBase.DebugLog ("LOADED SOLVED (" + countSolvedChars + "): " + _currentSolve
 				noodle.GetComponent<UnityEngine.UI.Text> ().text = letter;
 				noodle.GetComponent<UnityEngine.UI.Text> ().font = Resources.Load<Font> ("Fonts/noodle_" + ((int)Main.MainInstance ().SoupForPack ((Main.PACK_CAFES)LevelSelect.instance.currentPack)) + "_209");
 				noodle.transform.SetParent (_noodleCanvas.transform);
-				noodle.transform.localScale = new Vector3 (Telvanex.A7.CandyBase.instance.transform.localScale.x * noodle.transform.localScale.x * size, Telvanex.A7.CandyBase.instance.transform.localScale.y * noodle.transform.localScale.y * size, 1.0f);
+				noodle.transform.localScale = new Vector3 (CandyBase.instance.transform.localScale.x * noodle.transform.localScale.x * size, CandyBase.instance.transform.localScale.y * noodle.transform.localScale.y * size, 1.0f);
 
 				// Letters tilt in alternating directions by a random angle of up to 12 degrees.
 				// Even positions lean negative and odd positions lean positive.
@@ -622,7 +622,7 @@ CandyBase.DebugLog ("LOADED SOLVED (" + countSolvedChars + "): " + _currentSolve
 			for (int i = 0; i < solution.Length; i++) {
 				string letter = solution.Substring (i, 1);
 				GameObject answerBox = (GameObject)Instantiate (Resources.Load ("Prefabs/AnswerBox"));
-				answerBox.transform.localScale = new Vector3 (Telvanex.A7.CandyBase.instance.transform.localScale.x * letterBoxWidthHeightScale, Telvanex.A7.CandyBase.instance.transform.localScale.y * letterBoxWidthHeightScale, 1.0f);
+				answerBox.transform.localScale = new Vector3 (CandyBase.instance.transform.localScale.x * letterBoxWidthHeightScale, CandyBase.instance.transform.localScale.y * letterBoxWidthHeightScale, 1.0f);
 				answerBox.GetComponentInChildren<UnityEngine.UI.Text> ().text = letter;
 				answerBox.transform.SetParent (_answerCanvas.transform);
 
@@ -1267,7 +1267,7 @@ CandyBase.DebugLog ("LOADED SOLVED (" + countSolvedChars + "): " + _currentSolve
 			{
 			case AndroidDialogResult.YES:
 				string email = "support@telvanex.com";
-				string subject = WWW.EscapeURL("Feedback from a " + Telvanex.A7.CandyBase.instance.productName + " " + Main.MainInstance ().PositionForGameLevelsCompleted (Main.MainInstance ().TotalLevelsForGame ())).Replace("+","%20");
+				string subject = WWW.EscapeURL("Feedback from a " + CandyBase.instance.productName + " " + Main.MainInstance ().PositionForGameLevelsCompleted (Main.MainInstance ().TotalLevelsForGame ())).Replace("+","%20");
 				Application.OpenURL ("mailto:" + email + "?subject=" + subject); 
 				break;
 			case AndroidDialogResult.NO:
@@ -1336,7 +1336,7 @@ CandyBase.DebugLog ("LOADED SOLVED (" + countSolvedChars + "): " + _currentSolve
 						LevelSelect.instance.currentPack++;
 						CryptoPlayerPrefs.Save ();
 							
-						AndroidDialog dialog = AndroidDialog.Create("Congratulations", "Wow! You have beaten the entire game and are quite a " + Telvanex.A7.CandyBase.instance.productName + " " + Main.MainInstance ().PositionForGameLevelsCompleted (Main.MainInstance ().TotalLevelsForGame ()) + " indeed!\n\nWould you be interested in sharing your impressions of the game with us via email?", "Send Email", "No, thanks");
+						AndroidDialog dialog = AndroidDialog.Create("Congratulations", "Wow! You have beaten the entire game and are quite a " + CandyBase.instance.productName + " " + Main.MainInstance ().PositionForGameLevelsCompleted (Main.MainInstance ().TotalLevelsForGame ()) + " indeed!\n\nWould you be interested in sharing your impressions of the game with us via email?", "Send Email", "No, thanks");
 						dialog.ActionComplete += OnDialogCloseGameComplete;
 					}
 				});

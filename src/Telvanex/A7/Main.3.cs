@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using DG.Tweening;
 using UnityEngine.UI;
-using Muks;
-using UnityEngine.SocialPlatforms;
 using System;
 using System.Text;
 

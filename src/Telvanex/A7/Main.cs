@@ -106,6 +106,16 @@ namespace Telvanex.A7
 		
 		private int _totalGameLevels;
 		
+		// Level data, one level a line: pack,level,letters,keyword (or 0),solutions...
+		private string _data =
+			"1,1,TCA,CAT,CAT,ACT\n" +
+			"1,2,AET,0,TEA,EAT,ATE\n" +
+			"1,3,ONW,NOW,NOW,OWN,WON\n" +
+			"2,1,PUOS,SOUP,SOUP,OPUS,UPS\n" +
+			"2,2,TRSA,0,STAR,RATS,ARTS,ART,RAT,TAR,SAT\n" +
+			"3,1,TSEA,EAST,EAST,SEAT,EATS,TEAS,SEA,EAT,TEA\n" +
+			"3,2,NLPA,PLAN,PLAN,NAP,PAN,PAL,LAP\n";
+		
 		// Starting scene references
 		private bool _mainStarted;
 		private GameObject _background;
