@@ -159,11 +159,15 @@ namespace Host {
 			GameObject back = Button ("Back Button", root, -2.2f, 6.3f, null, null).gameObject;
 			((RectTransform)back.transform).pivot = new Vector2 (0f, 0.5f);
 			back.AddComponent<AudioSource> ().clip = Sound ("a7_sndBack");
-			Tween (back, "Back_IN", DOTweenAnimationType.LocalMove, 0.3f, new Vector3 (0f, -2f, 0f), true);
-			Tween (back, "Back_OUT", DOTweenAnimationType.LocalMove, 0.3f, new Vector3 (0f, 2f, 0f), true);
+			// The back button keeps the x that Main.Resize gives it, so it moves by y alone; its Button is
+			// enabled while it is on screen (Home.SlideIn reads that).
+			Button backButton = back.GetComponent<Button> ();
+			backButton.enabled = false;
+			Tween (back, "Back_IN", DOTweenAnimationType.LocalMove, 0.3f, new Vector3 (0f, -2f, 0f), true).onPlay.AddPersistentListener (backButton, "set_enabled", true);
+			Tween (back, "Back_OUT", DOTweenAnimationType.LocalMove, 0.3f, new Vector3 (0f, 2f, 0f), true).onComplete.AddPersistentListener (backButton, "set_enabled", false);
 			GameObject logo = Button ("Letter Soup Cafe Logo", root, 0f, 6.3f, null, null).gameObject;
-			Tween (logo, "Logo_IN", DOTweenAnimationType.LocalMove, 0.3f, new Vector3 (0f, -2f, 0f), true);
-			Tween (logo, "Logo_OUT", DOTweenAnimationType.LocalMove, 0.3f, new Vector3 (0f, 2f, 0f), true);
+			Tween (logo, "Logo_IN", DOTweenAnimationType.LocalMove, 0.3f, new Vector3 (0f, 4.3f, 0f));
+			Tween (logo, "Logo_OUT", DOTweenAnimationType.LocalMove, 0.3f, new Vector3 (0f, 6.3f, 0f));
 
 			Game game = BuildGame (root);
 			Home home = BuildHome (root);

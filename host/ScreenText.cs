@@ -27,11 +27,15 @@ namespace Host {
 			}
 		}
 
-		/// <summary>Some of the object (its rect, or its position) lies within the camera's view.</summary>
+		/// <summary>Some of the object (its rect, or its position) lies within the camera's view, and it is
+		/// not scaled away to nothing.</summary>
 		public static bool OnScreen (Transform t) {
 			Camera camera = Camera.main;
 			if (camera == null) {
 				return true;
+			}
+			if (Mathf.Abs (t.lossyScale.x) < 1e-4f || Mathf.Abs (t.lossyScale.y) < 1e-4f) {
+				return false;
 			}
 			RectTransform rt = t as RectTransform;
 			Rect rect = rt != null ? rt.rect : new Rect (0f, 0f, 0f, 0f);
@@ -67,13 +71,13 @@ namespace Host {
 			}
 			foreach (Transform child in canvas.transform) {
 				AnswerBox box = child.GetComponent<AnswerBox> ();
-				if (box == null) {
+				Text letter = box == null ? null : box.GetComponentInChildren<Text> ();
+				if (box == null || letter.color.a < 0.05f) {
 					continue;
 				}
 				if (box.order == 0 || words.Count == 0) {
 					words.Add (box.isKeyword ? "*" : string.Empty);
 				}
-				Text letter = box.GetComponentInChildren<Text> ();
 				string last = words [words.Count - 1];
 				bool keyword = last.EndsWith ("*");
 				words [words.Count - 1] = last.TrimEnd ('*') + (letter.enabled ? letter.text : "_") + (keyword ? "*" : string.Empty);

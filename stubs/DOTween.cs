@@ -171,6 +171,10 @@ namespace DG.Tweening {
 			DOTween.Remove(this);
 		}
 
+		internal bool running {
+			get { return playing && !killed && (_started || _waited >= _delay); }
+		}
+
 		internal GameObject TargetObject() {
 			Component c = target as Component;
 			if ((object)c != null) return c.gameObject;
@@ -317,10 +321,11 @@ namespace DG.Tweening {
 			}
 		}
 
-		/// <summary>Tweens playing (or waiting their delay): for the host's "until idle".</summary>
+		/// <summary>Tweens moving (past their delay): for the host's "until idle"; one still waiting its
+		/// delay (the level summary's fade) leaves the screen to the player.</summary>
 		internal static bool Playing() {
 			foreach (Tween tween in _tweens) {
-				if (tween.playing && !tween.killed) return true;
+				if (tween.running) return true;
 			}
 			return false;
 		}
