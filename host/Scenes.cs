@@ -90,33 +90,28 @@ namespace Host {
 			Label ("Intro Cafe Title", introCanvas, 0f, 0f, string.Empty);
 			Label ("Let's Go", Button ("Pack Intro Button", introCanvas, 0f, -3f, null, null).gameObject, 0f, 0f, "Let's Go!", 1f, 0.5f);
 
-			GameObject packCell = Prefab ("Pack Cell");
-			packCell.AddComponent<RectTransform> ().sizeDelta = new Vector2 (540f, 100f);
-			packCell.AddComponent<PackCell> ();
-			packCell.AddComponent<Button> ();
-			packCell.AddComponent<AudioSource> ();
-			Picture (Ui ("Pack Icon Flag", packCell, -220f, 0f, 80f, 80f), "a7_icon_pack");
-			Label ("Pack Title", packCell, -40f, 20f, string.Empty, 300f, 40f);
-			Label ("Pack Max Letters", packCell, -40f, -20f, string.Empty, 300f, 30f);
-			Label ("Pack Experience", packCell, 120f, -20f, string.Empty, 300f, 30f);
-			Picture (Ui ("Pack Action Icon", packCell, 230f, 0f, 60f, 60f), "a7_icon_play");
-			Picture (Ui ("Pack Horizontal Divider", packCell, 0f, -50f, 540f, 4f), "a7_packLevelCellHorizontalDivider1");
-
-			GameObject levelCell = Prefab ("Level Cell");
-			levelCell.AddComponent<RectTransform> ().sizeDelta = new Vector2 (540f, 100f);
-			levelCell.AddComponent<LevelCell> ();
-			levelCell.AddComponent<Button> ();
-			levelCell.AddComponent<AudioSource> ();
-			Picture (Ui ("Level Icon Flag", levelCell, -220f, 0f, 80f, 80f), "a7_icon_pack");
-			Label ("Level Title", levelCell, -40f, 20f, string.Empty, 300f, 40f);
-			Label ("Level Total Words", levelCell, -40f, -20f, string.Empty, 300f, 30f);
-			Label ("Level Solved", levelCell, 120f, -20f, string.Empty, 300f, 30f);
-			Picture (Ui ("Level Action Icon", levelCell, 230f, 0f, 60f, 60f), "a7_icon_play");
-			Picture (Ui ("Level Horizontal Divider", levelCell, 0f, -50f, 540f, 4f), "a7_packLevelCellHorizontalDivider1");
+			Cell ("Pack", "Max Letters", "Experience", 100f).AddComponent<PackCell> ();
+			// Level rows are tall enough that pack 1's three levels overfill the list, so it scrolls.
+			Cell ("Level", "Total Words", "Solved", 360f).AddComponent<LevelCell> ();
 
 			GameObject marker = Prefab ("Card Marker");
 			marker.AddComponent<RectTransform> ().sizeDelta = new Vector2 (20f, 20f);
 			Picture (marker, "a7_pageControl_inactiveDot", 20f, 20f);
+		}
+
+		/// <summary>A row of the pack or level list, in pixels.</summary>
+		static GameObject Cell (string prefix, string line2, string line3, float height) {
+			GameObject cell = Prefab (prefix + " Cell");
+			cell.AddComponent<RectTransform> ().sizeDelta = new Vector2 (540f, height);
+			cell.AddComponent<Button> ();
+			cell.AddComponent<AudioSource> ();
+			Picture (Ui (prefix + " Icon Flag", cell, -220f, 0f, 80f, 80f), "a7_icon_pack");
+			Label (prefix + " Title", cell, -40f, 20f, string.Empty, 300f, 40f);
+			Label (prefix + " " + line2, cell, -40f, -20f, string.Empty, 300f, 30f);
+			Label (prefix + " " + line3, cell, 120f, -20f, string.Empty, 300f, 30f);
+			Picture (Ui (prefix + " Action Icon", cell, 230f, 0f, 60f, 60f), "a7_icon_play");
+			Picture (Ui (prefix + " Horizontal Divider", cell, 0f, -height / 2f, 540f, 4f), "a7_packLevelCellHorizontalDivider1");
+			return cell;
 		}
 
 		/// <summary>The level summary; its tween plays by itself for about 2 s.</summary>
@@ -264,7 +259,8 @@ namespace Host {
 			GameObject inProgress = Ui ("InProgress", screen, 0f, 1.0f, 2f, 0.6f);
 			Picture (inProgress, "a7_inProgress");
 			Label ("InProgress Text", inProgress, 0f, 0f, string.Empty, 2f, 0.6f);
-			Renderer (Obj ("kSuperlative", screen, 0f, 0.5f), "a7_kSuperlative1", 300f, 100f);
+			// The praise graphic is active at load (Game finds it) but scaled to nothing until it pops in.
+			Renderer (Obj ("kSuperlative", screen, 0f, 0.5f), "a7_kSuperlative1", 300f, 100f).transform.localScale = Vector3.zero;
 			GameObject bowl = Obj ("Soup Bowl", screen, 0f, -2.2f);
 			Renderer (bowl, "a7_soup_plate1", 400f, 400f);
 			Tween (bowl, "Soup_IN", DOTweenAnimationType.LocalMove, 0.5f, new Vector3 (0f, -2.2f, 0f));

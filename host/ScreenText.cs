@@ -1,6 +1,6 @@
 // The screen as text: the scene and open popup, every visible text, the bowl's letters in their order,
-// the answer words with '_' for a hidden letter (a keyword marked '*'), the switches, the background and
-// music, the swipe line and the buttons a finger could press.
+// the answer words with '_' for a hidden letter (a keyword marked '*'), the switches, the instructions' page
+// markers ('*' the current card), the background and music, the swipe line and the buttons a finger could press.
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
@@ -27,8 +27,8 @@ namespace Host {
 			}
 		}
 
-		/// <summary>Some of the object (its rect, or its position) lies within the camera's view, and it is
-		/// not scaled away to nothing.</summary>
+		/// <summary>Some of the object (its rect, or its position) lies within the camera's view and within the
+		/// scroll views it sits in (their masks clip it), and it is not scaled away to nothing.</summary>
 		public static bool OnScreen (Transform t) {
 			Camera camera = Camera.main;
 			if (camera == null) {
@@ -37,12 +37,26 @@ namespace Host {
 			if (Mathf.Abs (t.lossyScale.x) < 1e-4f || Mathf.Abs (t.lossyScale.y) < 1e-4f) {
 				return false;
 			}
+			Vector3 min, max;
+			Corners (camera, t, out min, out max);
+			for (Transform view = t.parent; view != null; view = view.parent) {
+				if (view.GetComponent<ScrollRect> () != null) {
+					Vector3 viewMin, viewMax;
+					Corners (camera, view, out viewMin, out viewMax);
+					if (max.x < viewMin.x || min.x > viewMax.x || max.y < viewMin.y || min.y > viewMax.y) {
+						return false;
+					}
+				}
+			}
+			return max.x >= 0f && min.x <= UnityEngine.Screen.width && max.y >= 0f && min.y <= UnityEngine.Screen.height;
+		}
+
+		static void Corners (Camera camera, Transform t, out Vector3 min, out Vector3 max) {
 			RectTransform rt = t as RectTransform;
 			Rect rect = rt != null ? rt.rect : new Rect (0f, 0f, 0f, 0f);
 			Vector3 scale = t.lossyScale;
-			Vector3 min = camera.WorldToScreenPoint (t.position + new Vector3 (rect.xMin * scale.x, rect.yMin * scale.y, 0f));
-			Vector3 max = camera.WorldToScreenPoint (t.position + new Vector3 (rect.xMax * scale.x, rect.yMax * scale.y, 0f));
-			return max.x >= 0f && min.x <= UnityEngine.Screen.width && max.y >= 0f && min.y <= UnityEngine.Screen.height;
+			min = camera.WorldToScreenPoint (t.position + new Vector3 (rect.xMin * scale.x, rect.yMin * scale.y, 0f));
+			max = camera.WorldToScreenPoint (t.position + new Vector3 (rect.xMax * scale.x, rect.yMax * scale.y, 0f));
 		}
 
 		/// <summary>The bowl's letters from the top of the circle, counterclockwise.</summary>
@@ -120,6 +134,10 @@ namespace Host {
 				screen.AppendLine ("bowl: " + string.Join (" ", bowl.Select (n => n.GetComponent<Text> ().text)));
 				screen.AppendLine ("words: " + Words ());
 			}
+			GameObject markers = GameObject.Find ("Instructions Card Markers");
+			if (markers != null) {
+				screen.AppendLine ("cards: " + string.Join (" ", markers.transform.Cast<Transform> ().Select (m => m.GetComponent<Image> ().sprite.name == "a7_pageControl_activeDot" ? "*" : "o")));
+			}
 			GameObject line = GameObject.Find ("Noodle");
 			if (line != null && line.GetComponent<LineRenderer> ().enabled && line.GetComponent<LineRenderer> ().positionCount > 0) {
 				screen.AppendLine ("line: " + line.GetComponent<LineRenderer> ().positionCount + " points");
@@ -133,6 +151,15 @@ namespace Host {
 				screen.AppendLine ("buttons: " + string.Join (", ", buttons));
 			}
 			return screen.ToString ();
+		}
+
+		/// <summary>The praise graphic's sprite while it is active and visible, else null.</summary>
+		public static string Praise () {
+			GameObject praise = GameObject.Find ("kSuperlative");
+			if (praise == null || praise.GetComponent<SpriteRenderer> ().color.a < 0.05f || !OnScreen (praise.transform)) {
+				return null;
+			}
+			return praise.GetComponent<SpriteRenderer> ().sprite.name;
 		}
 
 		static bool InsideOf<T> (GameObject go) where T : Component {

@@ -129,9 +129,16 @@ namespace Host {
 		/// <summary>At least the given game time, then until nothing is pending (10 s at most).</summary>
 		void Settle (float seconds) {
 			int frames = 0;
+			string praise = null;
 			while (!Engine.quitRequested && (frames < seconds * 30f || (Engine.busy && frames < 300))) {
 				Engine.RunFrame ();
 				frames++;
+				// The praise graphic is gone within a second, so it prints as it appears.
+				string shown = ScreenText.Praise ();
+				if (shown != null && shown != praise) {
+					_out.WriteLine ("praise: " + shown);
+				}
+				praise = shown;
 			}
 		}
 
@@ -156,7 +163,15 @@ namespace Host {
 			}
 			GameObject bubble = GameObject.Find ("InProgress Text");
 			if (bubble != null) {
-				_out.WriteLine ("in progress: " + bubble.GetComponent<Text> ().text);
+				LineRenderer line = GameObject.Find ("Noodle").GetComponent<LineRenderer> ();
+				_out.WriteLine ("in progress: " + bubble.GetComponent<Text> ().text + " | lit: " + string.Join (" ", ScreenText.Bowl ().Where (n => n.touched).Select (n => n.GetComponent<Text> ().text)) + " | line: " + (line.enabled ? line.positionCount : 0) + " points");
+			}
+			// A finger lifted over a popup that is a button itself (the swipe warning, the onboarding)
+			// clicks it, as Unity's event system does.
+			var popup = CandyBase.instance != null ? CandyBase.instance.currentPopup : null;
+			Button cover = popup != null ? popup.GetComponent<Button> () : null;
+			if (cover != null && cover.enabled && cover.IsInteractable ()) {
+				cover.onClick.Invoke ();
 			}
 			Input.SetTouches (new Touch (points [points.Count - 1], TouchPhase.Ended));
 			return true;

@@ -261,9 +261,28 @@ namespace UnityEngine {
 		}
 
 		internal static void Added (Component component) {
+			Serialized (component);
 			_components.Add (component);
 			if (!_loading && !component.gameObject.asset && component.gameObject.activeInHierarchy) {
 				Wake (component);
+			}
+		}
+
+		/// <summary>Public string fields left null become "", public arrays and lists empty, as Unity's
+		/// serializer leaves them.</summary>
+		static void Serialized (Component component) {
+			foreach (FieldInfo field in component.GetType ().GetFields (BindingFlags.Instance | BindingFlags.Public)) {
+				Type type = field.FieldType;
+				if (field.GetValue (component) != null || field.IsInitOnly) {
+					continue;
+				}
+				if (type == typeof(string)) {
+					field.SetValue (component, string.Empty);
+				} else if (type.IsArray) {
+					field.SetValue (component, Array.CreateInstance (type.GetElementType (), 0));
+				} else if (type.IsGenericType && type.GetGenericTypeDefinition () == typeof(List<>)) {
+					field.SetValue (component, Activator.CreateInstance (type));
+				}
 			}
 		}
 

@@ -377,7 +377,7 @@ namespace Telvanex.A7 {
 
 CandyBase.DebugLog ("LOADED SOLVED (" + countSolvedChars + "): " + _currentSolved + "\nLOADED HINTS (" + _currentHints.Keys.Count + "): " + _currentHints + "\nLOADED CHARS (" + countChars + "): " + _currentChars + "\nKEYWORD: " + _currentKeyword);
 			} else {
-				_currentChars = Main.MainInstance ().GetCharsForPackAndLevel (pack, level);
+				_currentChars = (string[])Main.MainInstance ().GetCharsForPackAndLevel (pack, level).Clone ();
 				_currentKeyword = Main.MainInstance ().GetKeywordForPackAndLevel (pack, level);
 				SaveGame ();
 			}

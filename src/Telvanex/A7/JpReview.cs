@@ -122,12 +122,13 @@ namespace Telvanex.A7
         {
             base.Show();
 
-            // Rewind animations first for logo pulsing
+            // Stars are made tappable again; rewind animations first for logo pulsing
             for (int i = 0; i <= 4; i++)
             {
                 ColorBlock cb = this._starButtons[i].colors;
                 cb.disabledColor = new Color32(100, 100, 100, 255);
                 this._starButtons[i].colors = cb;
+                this._starButtons[i].interactable = true;
                 this._starButtons[i].GetComponent<DOTweenAnimation>().tween.Rewind();
             }
 

@@ -31,24 +31,25 @@ namespace Telvanex.A7
 				int level = CryptoPlayerPrefs.GetInt ("currentLevel");
 				int levelCount = LevelsCountAtPackAndLevel (pack, level);
 
-				// Target Progress Levels
-				int targetPack = PackForCumulativeLevelCount (amount);
-				int targetLevel = LevelForCumulativeLevelCount (amount);
+				// Progress only moves forward. Zero, negative, at or below the current level's
+				// cumulative count, or beyond the game's total levels changes nothing and shows no
+				// message.
+				if (amount > levelCount + 1 && amount > 0 && amount <= _totalGameLevels) {
+					// Target Progress Levels
+					int targetPack = PackForCumulativeLevelCount (amount);
+					int targetLevel = LevelForCumulativeLevelCount (amount);
 
-				DebugLog ("cp " + pack + " cl " + level + " clc " + levelCount + " ap " + targetPack + " al " + targetLevel + " -- FOR amount: " + amount);
+					DebugLog ("cp " + pack + " cl " + level + " clc " + levelCount + " ap " + targetPack + " al " + targetLevel + " -- FOR amount: " + amount);
 
-				// Progress only moves forward. Zero, negative, at or below the current cumulative
-				// count, or beyond the game's total levels changes nothing and shows no message.
-				if (amount > levelCount && amount > 0 && amount <= _totalGameLevels) {
 					int sophisticationGained = 0;
 
 					// Figure out the sophistication rewarded between pack/level and target pack/level.
 					for (int p = pack; p <= targetPack; p++) {
 						for (int l = 1; l <= MainInstance ().TotalLevelsForPack (p); l++) {
 							// Skips levels before the current one in the starting pack, and
-							// target-pack levels at or past the target count. Only levels in
+							// target-pack levels at or past the target level. Only levels in
 							// between add sophistication.
-							if (p == pack && l < level || p == targetPack && LevelsCountAtPackAndLevel (p, l) >= amount) {
+							if (p == pack && l < level || p == targetPack && LevelsCountAtPackAndLevel (p, l) + 1 >= amount) {
 								continue;
 							}
 
