@@ -68,23 +68,13 @@ namespace Host {
 			SummaryPrefab ("SuperlativePoints", true);
 			SummaryPrefab ("SuperlativeNoPoints", false);
 
-			GameObject complete = Prefab ("PackComplete");
-			complete.AddComponent<AudioSource> ();
-			Renderer (Obj ("Complete Blackboard", complete), "a7_packBoard", 640f, 1136f);
-			Renderer (Obj ("Cafe Complete Icon", complete, 0f, 2f), "a7_icon_completion_pack", 128f, 128f);
-			GameObject completeCanvas = Ui ("Completed Canvas", complete, 0f, 0f, 5f, 9f);
-			completeCanvas.AddComponent<AudioSource> ().clip = Sound ("a7_sndPackComplete");
+			GameObject completeCanvas = Board ("PackComplete", "Complete", "Completed Canvas", "a7_sndPackComplete");
 			Label ("Completed", completeCanvas, 0f, 3.5f, "Café Completed!");
 			Label ("Completed Title", completeCanvas, 0f, 0.5f, string.Empty);
 			Label ("Completed Bonus", completeCanvas, 0f, -0.5f, "Bonus Hints!");
 			Label ("Continue", Button ("Pack Complete Button", completeCanvas, 0f, -3f, null, null).gameObject, 0f, 0f, "Continue", 1f, 0.5f);
 
-			GameObject intro = Prefab ("PackIntro");
-			intro.AddComponent<AudioSource> ();
-			Renderer (Obj ("Intro Blackboard", intro), "a7_packBoard", 640f, 1136f);
-			Renderer (Obj ("Cafe Intro Icon", intro, 0f, 2f), "a7_icon_completion_pack", 128f, 128f);
-			GameObject introCanvas = Ui ("PackIntro Canvas", intro, 0f, 0f, 5f, 9f);
-			introCanvas.AddComponent<AudioSource> ().clip = Sound ("a7_sndPackIntro");
+			GameObject introCanvas = Board ("PackIntro", "Intro", "PackIntro Canvas", "a7_sndPackIntro");
 			Label ("Welcome", introCanvas, 0f, 3.5f, "Welcome to");
 			Label ("Language Welcome", introCanvas, 0f, 1f, string.Empty);
 			Label ("Intro Cafe Title", introCanvas, 0f, 0f, string.Empty);
@@ -97,6 +87,18 @@ namespace Host {
 			GameObject marker = Prefab ("Card Marker");
 			marker.AddComponent<RectTransform> ().sizeDelta = new Vector2 (20f, 20f);
 			Picture (marker, "a7_pageControl_inactiveDot", 20f, 20f);
+		}
+
+		/// <summary>The pack-complete or pack-intro board: its blackboard, the café's icon and the canvas
+		/// for its texts and button, which is returned.</summary>
+		static GameObject Board (string name, string prefix, string canvasName, string sound) {
+			GameObject board = Prefab (name);
+			board.AddComponent<AudioSource> ();
+			Renderer (Obj (prefix + " Blackboard", board), "a7_packBoard", 640f, 1136f);
+			Renderer (Obj ("Cafe " + prefix + " Icon", board, 0f, 2f), "a7_icon_completion_pack", 128f, 128f);
+			GameObject canvas = Ui (canvasName, board, 0f, 0f, 5f, 9f);
+			canvas.AddComponent<AudioSource> ().clip = Sound (sound);
+			return canvas;
 		}
 
 		/// <summary>A row of the pack or level list, in pixels.</summary>

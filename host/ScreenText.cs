@@ -125,7 +125,7 @@ namespace Host {
 					screen.AppendLine (go.name + ": " + (busy.isOn ? "on" : "off"));
 				}
 				Button button = go.GetComponent<Button> ();
-				if (button != null && button.enabled && button.IsInteractable () && OnScreen (go.transform)) {
+				if (button != null && button.enabled && button.IsInteractable () && Reachable (go)) {
 					buttons.Add (go.name);
 				}
 			}
@@ -160,6 +160,16 @@ namespace Host {
 				return null;
 			}
 			return praise.GetComponent<SpriteRenderer> ().sprite.name;
+		}
+
+		/// <summary>A finger could press it: on screen, and inside the open popup if there is one (a popup
+		/// covers the screen, so what lies behind it takes no touch).</summary>
+		public static bool Reachable (GameObject go) {
+			var popup = CandyBase.instance != null ? CandyBase.instance.currentPopup : null;
+			if (popup != null && !go.transform.IsChildOf (popup.transform)) {
+				return false;
+			}
+			return OnScreen (go.transform);
 		}
 
 		static bool InsideOf<T> (GameObject go) where T : Component {

@@ -178,14 +178,15 @@ namespace Host {
 		}
 
 		/// <summary>The Nth active object of that name: pointer down and up to its event triggers, then its
-		/// button's click; refused when the button is not interactable or the object is off screen.</summary>
+		/// button's click; refused when the button is not interactable, the object is off screen or behind
+		/// the open popup.</summary>
 		bool Click (string name, int index) {
 			GameObject target = ScreenText.Objects ().Where (o => o.name == name).Skip (index - 1).FirstOrDefault ();
 			if (target == null) {
 				return false;
 			}
 			Button button = target.GetComponent<Button> ();
-			if (button == null || !button.enabled || !button.IsInteractable () || !ScreenText.OnScreen (target.transform)) {
+			if (button == null || !button.enabled || !button.IsInteractable () || !ScreenText.Reachable (target)) {
 				return false;
 			}
 			PointerEventData pointer = new PointerEventData (null) { position = Camera.main.WorldToScreenPoint (target.transform.position) };

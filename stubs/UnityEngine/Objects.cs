@@ -313,6 +313,16 @@ namespace UnityEngine {
 
 		public int childCount { get { return children.Count; } }
 
+		/// <summary>True for the parent itself too, as in Unity.</summary>
+		public bool IsChildOf (Transform ancestor) {
+			for (Transform t = this; t != null; t = t._parent) {
+				if (t == ancestor) {
+					return true;
+				}
+			}
+			return false;
+		}
+
 		public Transform GetChild (int index) {
 			return children [index];
 		}
