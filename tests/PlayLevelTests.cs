@@ -68,18 +68,13 @@ namespace Tests {
 		}
 
 		[Fact]
-		public void HintRevealsALetterAndSpendsOne () {
+		public void HintsRevealTheNextLetterLeaveTheKeywordLastSolveOnTheLastLetterAndOpenTheStoreWhenNoneAreLeft () {
 			Play play = new Play ().Onboarded ();
 			play.Do ("click \"Hint Button\"");
 			Assert.Contains ("words: ___*, A__", play.Screen);
 			Assert.Contains ("Current Hint Count: +4", play.Screen);
 			Assert.Equal (4, CryptoPlayerPrefs.GetInt ("hintCount"));
-		}
-
-		[Fact]
-		public void HintsLeaveTheKeywordLastSolveOnTheLastLetterAndOpenTheStoreWhenNoneAreLeft () {
-			Play play = new Play ().Onboarded ();
-			play.Do ("click \"Hint Button\"", "click \"Hint Button\"", "click \"Hint Button\"");
+			play.Do ("click \"Hint Button\"", "click \"Hint Button\"");
 			Assert.Contains ("words: ___*, ACT", play.Screen);
 			Assert.Contains ("ACT", Saved ("pack1level1", "solved"));
 			play.Do ("click \"Hint Button\"", "click \"Hint Button\"");
@@ -91,28 +86,21 @@ namespace Tests {
 			Assert.Contains ("words: CA_*, ACT", play.Screen);
 		}
 
+		/// <summary>With three letters a stir leaves none in its place; the button works again once they
+		/// have landed, and the new order is saved.</summary>
 		[Fact]
-		public void StirMovesTheLettersAndTheNewOrderSurvivesARelaunch () {
-			Play play = new Play ().Onboarded ();
-			string[] before = Bowl (play);
-			Assert.Contains ("event: Progress - Stir", play.Do ("click \"Stir Button\""));
-			string[] after = Bowl (play);
-			Assert.NotEqual (before, after);
-			Assert.Equal (before.OrderBy (l => l), after.OrderBy (l => l));
-			Assert.Equal (after, Bowl (play.Relaunch ()));
-		}
-
-		[Fact]
-		public void StirWithThreeLettersLeavesNoneInPlaceEveryTime () {
+		public void StirMovesEveryLetterEachTimeAndTheNewOrderSurvivesARelaunch () {
 			Play play = new Play ().Onboarded ();
 			for (int i = 0; i < 6; i++) {
 				string[] before = Bowl (play);
-				Assert.DoesNotContain ("refused", play.Do ("click \"Stir Button\""));
+				Assert.Contains ("event: Progress - Stir", play.Do ("click \"Stir Button\""));
 				string[] after = Bowl (play);
+				Assert.Equal (before.OrderBy (l => l), after.OrderBy (l => l));
 				for (int place = 0; place < 3; place++) {
 					Assert.NotEqual (before [place], after [place]);
 				}
 			}
+			Assert.Equal (Bowl (play), Bowl (play.Relaunch ()));
 		}
 
 		[Fact]

@@ -61,9 +61,12 @@ namespace Tests {
 			Play play = new Play ().Onboarded ();
 			play.Do ("click \"Store Button\"");
 			Assert.Contains ("popup: Store Panel", play.Screen);
-			foreach (string price in new[] { "$0.99", "$2.99", "$5.99", "$7.99", "$19.99" }) {
-				Assert.Contains ("Price Text: " + price + "\n", play.Screen);
-			}
+			// Each pack's saving against buying its hints as 10-hint packs at $0.99, rounded: 45 at $2.99
+			// is 32.9%, 125 at $5.99 51.6%, 200 at $7.99 59.6%, 550 at $19.99 63.3%.
+			Assert.Contains ("Price Text: $0.99\nSubtext: Removes ads!\nHints Label: 45 Hints\nPrice Text: $2.99\nSubtext: 33% more FREE! Removes ads!\n"
+				+ "Hints Label: 125 Hints\nPrice Text: $5.99\nSubtext: 52% more FREE! Removes ads!\n"
+				+ "Hints Label: 200 Hints\nPrice Text: $7.99\nSubtext: 60% more FREE! Removes ads!\n"
+				+ "Hints Label: 550 Hints\nPrice Text: $19.99\nSubtext: 63% more FREE! Removes ads!\n", play.Screen);
 			string unpaid = play.Do ("click \"45 Hints\"");
 			Assert.Contains ("billing: purchase com.telvanex.apollo7.iap2 unpaid", unpaid);
 			Assert.Contains ("popup: none", play.Screen);
@@ -85,18 +88,6 @@ namespace Tests {
 			Play again = play.Relaunch ();
 			Assert.Contains ("Current Hint Count: +" + hints + "\n", again.Screen);
 			Assert.Equal (1, CryptoPlayerPrefs.GetInt ("noAds"));
-		}
-
-		/// <summary>Each pack's saving against buying its hints as 10-hint packs at $0.99, rounded:
-		/// 45 at $2.99 is 32.9%, 125 at $5.99 51.6%, 200 at $7.99 59.6%, 550 at $19.99 63.3%.</summary>
-		[Fact]
-		public void StoreSavingsArePercentsOfTheSmallestPacksPriceRounded () {
-			Play play = new Play ().Onboarded ();
-			play.Do ("click \"Store Button\"");
-			Assert.Contains ("Subtext: Removes ads!\nHints Label: 45 Hints\nPrice Text: $2.99\nSubtext: 33% more FREE! Removes ads!\n"
-				+ "Hints Label: 125 Hints\nPrice Text: $5.99\nSubtext: 52% more FREE! Removes ads!\n"
-				+ "Hints Label: 200 Hints\nPrice Text: $7.99\nSubtext: 60% more FREE! Removes ads!\n"
-				+ "Hints Label: 550 Hints\nPrice Text: $19.99\nSubtext: 63% more FREE! Removes ads!\n", play.Screen);
 		}
 
 		[Fact]
