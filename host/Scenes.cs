@@ -363,9 +363,8 @@ namespace Host {
 		}
 
 		static SettingsPanelPopup BuildSettings (GameObject root) {
-			GameObject panel = Ui ("Settings Panel", root, 0f, 0f, 5f, 6f);
-			SettingsPanelPopup popup = panel.AddComponent<SettingsPanelPopup> ();
-			Fade (Overlay ("Settings Overlay", panel), "SETTINGS_OVERLAY", 0.7f, 0.2f);
+			SettingsPanelPopup popup = Panel<SettingsPanelPopup> (root, "Settings", 6f, "SETTINGS_OVERLAY");
+			GameObject panel = popup.gameObject;
 			Label ("Settings Title", panel, 0f, 2.5f, "Settings");
 			string[] switches = { "Sound Effects", "Music", "Voice" };
 			for (int i = 0; i < switches.Length; i++) {
@@ -389,6 +388,14 @@ namespace Host {
 
 		public static readonly Color switchOn = new Color (0.3f, 0.85f, 0.4f), switchOff = new Color (0.55f, 0.55f, 0.55f);
 
+		/// <summary>A popup panel with its script and the overlay its Show fades in.</summary>
+		static T Panel<T> (GameObject root, string name, float height, string overlayId) where T : Component {
+			GameObject panel = Ui (name + " Panel", root, 0f, 0f, 5f, height);
+			T popup = panel.AddComponent<T> ();
+			Fade (Overlay (name + " Overlay", panel), overlayId, 0.7f, 0.2f);
+			return popup;
+		}
+
 		static GameObject Overlay (string name, GameObject parent) {
 			GameObject overlay = Ui (name, parent, 0f, 0f, 5.6f, 10f);
 			Picture (overlay, "a7_overlay").color = new Color (0f, 0f, 0f, 0f);
@@ -396,9 +403,8 @@ namespace Host {
 		}
 
 		static StorePanelPopup BuildStore (GameObject root) {
-			GameObject panel = Ui ("Store Panel", root, 0f, 0f, 5f, 8f);
-			StorePanelPopup popup = panel.AddComponent<StorePanelPopup> ();
-			Fade (Overlay ("Store Overlay", panel), "STORE_OVERLAY", 0.7f, 0.2f);
+			StorePanelPopup popup = Panel<StorePanelPopup> (root, "Store", 8f, "STORE_OVERLAY");
+			GameObject panel = popup.gameObject;
 			Label ("Store Title", panel, 0f, 3.4f, "Get More Hints");
 			string[] packs = { "10", "45", "125", "200", "550" };
 			string[] skus = { Main.IAP1, Main.IAP2, Main.IAP3, Main.IAP4, Main.IAP5 };
@@ -416,9 +422,8 @@ namespace Host {
 		}
 
 		static FreeHintsPanelPopup BuildFreeHints (GameObject root) {
-			GameObject panel = Ui ("Free Hints Panel", root, 0f, 0f, 5f, 4f);
-			FreeHintsPanelPopup popup = panel.AddComponent<FreeHintsPanelPopup> ();
-			Fade (Overlay ("Free Hints Overlay", panel), "FREE_HINTS_OVERLAY", 0.7f, 0.2f);
+			FreeHintsPanelPopup popup = Panel<FreeHintsPanelPopup> (root, "Free Hints", 4f, "FREE_HINTS_OVERLAY");
+			GameObject panel = popup.gameObject;
 			Label ("Free Hints Text", panel, 0f, 1f, "Watch a short video for a free hint!");
 			Label ("Free Hint Label", Button ("Free Hint Button", panel, 0f, -0.5f, popup, "FreeHint").gameObject, 0f, 0f, "Watch Video", 2f);
 			Button ("Free Hints Close Button", panel, 2f, 1.6f, popup, "Close");
@@ -426,9 +431,8 @@ namespace Host {
 		}
 
 		static MenuPanelPopup BuildMenu (GameObject root) {
-			GameObject panel = Ui ("Menu Panel", root, 0f, 0f, 5f, 6f);
-			MenuPanelPopup popup = panel.AddComponent<MenuPanelPopup> ();
-			Fade (Overlay ("Menu Overlay", panel), "MENU_OVERLAY", 0.7f, 0.2f);
+			MenuPanelPopup popup = Panel<MenuPanelPopup> (root, "Menu", 6f, "MENU_OVERLAY");
+			GameObject panel = popup.gameObject;
 			string[][] items = { new[] { "Home", "GoHome" }, new[] { "Settings", "ShowSettings" }, new[] { "Instructions", "ShowInstructions" }, new[] { "Store", "ShowStore" } };
 			for (int i = 0; i < items.Length; i++) {
 				Label ("Menu " + items [i] [0] + " Label", Button ("Menu " + items [i] [0] + " Button", panel, 0f, 1.5f - i, popup, items [i] [1]).gameObject, 0f, 0f, items [i] [0], 2f);

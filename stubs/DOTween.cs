@@ -142,24 +142,22 @@ namespace DG.Tweening {
 		}
 
 		public Tween Restart(bool includeDelay = true) {
-			if (killed || !Alive()) return this;
-			_generation++;
-			if (_hasStart && !TrySet(_start)) return this;
-			_started = false;
-			_position = 0f;
-			_waited = includeDelay ? 0f : _delay;
-			playing = true;
-			return this;
+			return Replay(true, includeDelay ? 0f : _delay);
 		}
 
 		public Tween Rewind() {
+			return Replay(false, 0f);
+		}
+
+		/// <summary>Back to the captured start value, time reset; playing again or stopped.</summary>
+		Tween Replay(bool play, float waited) {
 			if (killed || !Alive()) return this;
 			_generation++;
 			if (_hasStart && !TrySet(_start)) return this;
 			_started = false;
 			_position = 0f;
-			_waited = 0f;
-			playing = false;
+			_waited = waited;
+			playing = play;
 			return this;
 		}
 
