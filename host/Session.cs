@@ -17,6 +17,10 @@ namespace Host {
 	public class Session {
 		readonly TextWriter _out;
 
+		/// <summary>The game's static fields as the first commit initializes them, read before the first
+		/// session changes them (reading a field runs its type's initializer) and put back in each later one.</summary>
+		static Dictionary<FieldInfo, object> _launchValues;
+
 		public bool ended { get; private set; }
 
 		public Session (TextWriter output) {
@@ -28,15 +32,18 @@ namespace Host {
 		public void Start () {
 			Engine.Out = _out;
 			Engine.Reset ();
-			foreach (Type type in typeof(Main).Assembly.GetTypes ().Where (t => !t.IsGenericTypeDefinition)) {
-				foreach (FieldInfo field in type.GetFields (BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
-					if (!field.IsLiteral && !field.IsInitOnly) {
-						field.SetValue (null, null);
+			if (_launchValues == null) {
+				_launchValues = new Dictionary<FieldInfo, object> ();
+				foreach (Type type in typeof(Main).Assembly.GetTypes ().Where (t => !t.IsGenericTypeDefinition)) {
+					foreach (FieldInfo field in type.GetFields (BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
+						if (!field.IsLiteral && !field.IsInitOnly) {
+							_launchValues [field] = field.GetValue (null);
+						}
 					}
 				}
-				if (type.TypeInitializer != null) {
-					type.TypeInitializer.Invoke (null, null);
-				}
+			}
+			foreach (KeyValuePair<FieldInfo, object> launch in _launchValues) {
+				launch.Key.SetValue (null, launch.Value);
 			}
 			Scenes.Register ();
 			Engine.LoadScene ("Intro");
@@ -89,6 +96,7 @@ namespace Host {
 				done = float.TryParse (argument, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds);
 				break;
 			case "quit":
+				Engine.Quit ();
 				ended = true;
 				return true;
 			default:

@@ -100,13 +100,14 @@ public class AndroidDialog : AndroidPopup {
 		get { return open.Count; }
 	}
 
-	/// <summary>Host: answers the oldest open dialog (yes or no) or message (closed); false when none is open.</summary>
+	/// <summary>Host: answers the newest open dialog (yes or no) or message (closed), the one on top;
+	/// false when none is open.</summary>
 	public static bool Answer(bool yes) {
 		if (open.Count == 0) {
 			return false;
 		}
-		AndroidPopup popup = open[0];
-		open.RemoveAt(0);
+		AndroidPopup popup = open[open.Count - 1];
+		open.RemoveAt(open.Count - 1);
 		popup.Complete(popup.ResultFor(yes));
 		return true;
 	}

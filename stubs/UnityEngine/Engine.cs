@@ -185,6 +185,19 @@ namespace UnityEngine {
 			Input.Clear ();
 		}
 
+		/// <summary>The app quits as Unity's does: OnApplicationQuit to the scripts that have it, the prefs
+		/// written to disk, then the host ends the run.</summary>
+		public static void Quit () {
+			foreach (Component component in _components.ToArray ()) {
+				MonoBehaviour behaviour = component as MonoBehaviour;
+				if (behaviour != null && behaviour.awoken && Runs (behaviour)) {
+					Call (behaviour, "OnApplicationQuit");
+				}
+			}
+			PlayerPrefs.Save ();
+			quitRequested = true;
+		}
+
 		/// <summary>The app goes to the background (true) or comes back (false).</summary>
 		public static void SetPaused (bool paused) {
 			foreach (Component component in _components.ToArray ()) {

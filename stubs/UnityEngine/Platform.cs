@@ -177,10 +177,9 @@ namespace UnityEngine {
 	public static class Application {
 		public static ThreadPriority backgroundLoadingPriority { get; set; }
 
-		/// <summary>Prefs are written, then the host ends the run.</summary>
+		/// <summary>OnApplicationQuit is sent and the prefs are written, then the host ends the run.</summary>
 		public static void Quit () {
-			PlayerPrefs.Save ();
-			Engine.quitRequested = true;
+			Engine.Quit ();
 		}
 
 		public static void OpenURL (string url) {
