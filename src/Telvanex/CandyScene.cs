@@ -107,7 +107,7 @@ namespace Telvanex
 			CandyBase.DebugLog ("SlideInStarted");
 
 			//PREVENT MEMORY LEAK WHEN IN-BETWEEN SLIDEIN STARTS AS WELL AS ENDS
-			if (CandyBase.instance.previousSceneStack.Peek () == this) {
+			if (CandyBase.instance.previousSceneStack.Count > 0 && CandyBase.instance.previousSceneStack.Peek () == this) {
 				CandyBase.instance.previousSceneStack.Pop ();
 				CandyBase.instance.previousRevealDirectionStack.Pop();
 			}

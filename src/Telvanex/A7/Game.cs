@@ -831,7 +831,7 @@ CandyBase.DebugLog ("LOADED SOLVED (" + countSolvedChars + "): " + _currentSolve
 				}
 				// Solving the keyword rewards hints only before the game has been completed, and
 				// only on the furthest level reached.
-				if (CryptoPlayerPrefs.GetString ("gameCompletedBefore").Equals ("false") && currentLevel == CryptoPlayerPrefs.GetInt ("currentLevel")) {
+				if (CryptoPlayerPrefs.GetString ("gameCompletedBefore").Equals ("false") && LevelSelect.instance.currentPack == CryptoPlayerPrefs.GetInt ("currentPack") && currentLevel == CryptoPlayerPrefs.GetInt ("currentLevel")) {
 					CandyBase.LogFlurryEvent ("Hints Rewarded - Keyword Solve");
 					AnimatePlusOne (Main.MainInstance ().hintsRewardedForKeyword);
 				}
@@ -1217,6 +1217,7 @@ CandyBase.DebugLog ("LOADED SOLVED (" + countSolvedChars + "): " + _currentSolve
 				// Finishing a pack unlocks the next level only when saved progress has not already
 				// passed this pack. Pack completion hints are queued for PendingPlusOne.
 				if (CryptoPlayerPrefs.GetInt ("currentPack") < packCopy + 1) {
+					CryptoPlayerPrefs.SetInt ("currentPack", packCopy + 1);
 					CryptoPlayerPrefs.SetInt ("currentLevel", 1);
 					Main.MainInstance ().hintsRewardedNeededToBeDisplayed += Main.MainInstance ().hintsRewardedForPackCompletion;
 					int packLevelsCountDisplay = Main.MainInstance ().LevelsCountAtPackAndLevel (packCopy, Main.MainInstance ().TotalLevelsForPack (packCopy));
@@ -1230,6 +1231,7 @@ CandyBase.DebugLog ("LOADED SOLVED (" + countSolvedChars + "): " + _currentSolve
 						CryptoPlayerPrefs.SetString ("reviewRopeTimeThreshold", toShow.ToString ());
 						CryptoPlayerPrefs.Save ();
 					}
+					CryptoPlayerPrefs.Save ();
 				}
 			} else {
 				CryptoPlayerPrefs.SetInt ("lastLevel", currentLevel + 1);
@@ -1309,7 +1311,7 @@ CandyBase.DebugLog ("LOADED SOLVED (" + countSolvedChars + "): " + _currentSolve
 			GameObject completedTitle = GameObject.Find("Completed Title");
 			completedTitle.GetComponent<UnityEngine.UI.Text>().text = Main.MainInstance().levelTitles[LevelSelect.instance.currentPack - 1];
 			GameObject completedBonus = GameObject.Find("Completed Bonus");
-			completedBonus.SetActive (LevelSelect.instance.currentPack == CryptoPlayerPrefs.GetInt ("currentPack"));
+			completedBonus.SetActive (LevelSelect.instance.currentPack == _sophisticationPack);
 			packComplete.transform.SetParent (transform.parent);
 			GameObject completedBoard = GameObject.Find ("Completed");
 			GameObject completeBlackboard = GameObject.Find ("Complete Blackboard");

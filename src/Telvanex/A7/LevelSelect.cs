@@ -27,11 +27,7 @@ namespace Telvanex.A7
                     // The "currentPack" progress value only moves forward, and may reach one past
                     // the last pack, which marks every pack as done.
                     if (CryptoPlayerPrefs.GetInt("currentPack") < value && value <= Main.MainInstance().TotalPacks() + 1)
-                    {
                         CryptoPlayerPrefs.SetInt("currentPack", value);
-                        // Home's title and percent count from the saved pack, so they are refreshed.
-                        Main.MainInstance().totalSophistication = Main.MainInstance().totalSophistication;
-                    }
                 }
                 // A pack number past the last pack resets the saved position to pack 1, level 1
                 // and skips the cell layout and the save below.
