@@ -5,15 +5,6 @@ namespace Tests {
 	public class FinishTests {
 		static readonly string[] ToPackOne = { "click \"Menu Button\"", "click \"Menu Home Button\"", "click \"Home Play Button\"", "click \"Pack Cell(Clone)\"" };
 
-		/// <summary>An onboarded app relaunched with its saved progress at that pack and level.</summary>
-		static Play At (int pack, int level) {
-			Play play = new Play ().Onboarded ();
-			CryptoPlayerPrefs.SetInt ("currentPack", pack);
-			CryptoPlayerPrefs.SetInt ("currentLevel", level);
-			CryptoPlayerPrefs.Save ();
-			return play.Relaunch ();
-		}
-
 		static void ReviewDue (int hours) {
 			CryptoPlayerPrefs.SetString ("reviewRopeTimeThreshold", DateTime.UtcNow.AddHours (hours).ToString ());
 			CryptoPlayerPrefs.Save ();
@@ -35,6 +26,15 @@ namespace Tests {
 			Assert.Contains ("Game Level Title: American Café #2", play.Screen);
 			Assert.Contains ("bowl: A E T", play.Screen);
 			Assert.Equal (2, CryptoPlayerPrefs.GetInt ("currentLevel"));
+
+			// The 14th level's summary counts it, one level short of the title that the 15th's shows, as Home then does.
+			play = Play.At (3, 4);
+			Assert.Contains ("Announcement Label: Promotion in 1 Level\n", play.Solve (3, 4, 1));
+			string promoted = play.Solve (3, 5, 1);
+			Assert.Contains ("Title Label: New Title:\nTitle Name: Busser\n", promoted);
+			Assert.DoesNotContain ("Announcement Label", promoted);
+			play.Do ("click \"Menu Button\"", "click \"Menu Home Button\"");
+			Assert.Contains ("Home Position Text: Busser", play.Screen);
 		}
 
 		[Fact]
@@ -53,7 +53,7 @@ namespace Tests {
 
 		[Fact]
 		public void ReplayingAnEarlierLevelShowsNoPointsAndKeepsProgress () {
-			Play play = At (1, 3);
+			Play play = Play.At (1, 3);
 			play.Do (ToPackOne);
 			play.Do ("click \"Level Cell(Clone)\" 1");
 			Assert.Contains ("Game Level Title: American Café #1", play.Screen);
@@ -68,12 +68,13 @@ namespace Tests {
 
 		[Fact]
 		public void FinishingAPackShowsItsBoardThenTheNextPacksIntroThenItsFirstLevel () {
-			Play play = At (1, 3);
-			play.Do ("swipe NOW", "swipe OWN", "swipe WON", "wait 2");
+			Play play = Play.At (1, 3);
+			play.Solve (1, 3, 1);
 			Assert.Contains ("Completed Title: American Café", play.Screen);
 			Assert.Contains ("Completed Bonus: Bonus Hints!", play.Screen);
 			Assert.Contains ("Current Hint Count: +6", play.Screen);
 			Assert.Equal (3, CryptoPlayerPrefs.GetInt ("hintsRewardedNeededToBeDisplayed"));
+			Assert.Equal ("2,1", CryptoPlayerPrefs.GetInt ("currentPack") + "," + CryptoPlayerPrefs.GetInt ("currentLevel"));
 			play.Do ("click \"Pack Complete Button\"");
 			Assert.Contains ("Language Welcome: Benvenuto", play.Screen);
 			Assert.Contains ("Intro Cafe Title: Italian Café", play.Screen);
@@ -88,14 +89,23 @@ namespace Tests {
 			// The review prompt is due a day after the first pack is completed, not now.
 			Assert.Contains ("popup: none", play.Screen);
 			Assert.InRange (HoursToReview (), 23.9, 24.1);
+
+			// Quitting at the board keeps the finished pack.
+			play = Play.At (1, 3);
+			play.Solve (1, 3, 1);
+			play.Do ("quit");
+			play = play.Relaunch ();
+			Assert.Contains ("Game Level Title: Italian Café #1", play.Screen);
+			Assert.Contains ("Current Hint Count: +9", play.Screen);
+			Assert.Equal (1, CryptoPlayerPrefs.GetInt ("totalSophistication"));
 		}
 
 		[Fact]
 		public void ReplayingAnEarlierPacksLastLevelQueuesNoHintsAndKeepsProgress () {
-			Play play = At (2, 2);
+			Play play = Play.At (2, 2);
 			play.Do (ToPackOne);
 			play.Do ("click \"Level Cell(Clone)\" 3");
-			string summary = play.Do ("swipe NOW", "swipe OWN", "swipe WON", "wait 2");
+			string summary = play.Solve (1, 3, 1);
 			Assert.DoesNotContain ("Experience Points", summary);
 			Assert.Contains ("Completed Title: American Café", play.Screen);
 			Assert.DoesNotContain ("Completed Bonus", play.Screen);
@@ -110,10 +120,8 @@ namespace Tests {
 
 		[Fact]
 		public void FinishingTheLastPackCompletesTheGameAndOffersFeedbackThenHome () {
-			Play play = At (3, 2);
-			play.Do ("swipe PLAN", "swipe NAP", "swipe PAN", "swipe PAL", "swipe LAP");
-			Assert.Contains ("Announcement Label: Promotion in 10 Levels", play.Screen);
-			play.Do ("wait 2");
+			Play play = Play.At (3, 7);
+			Assert.Contains ("Announcement Label: Promotion in 11 Levels", play.Solve (3, 7, 1));
 			Assert.Contains ("Completed Title: Mexican Café", play.Screen);
 			string asked = play.Do ("click \"Pack Complete Button\"");
 			Assert.Contains ("dialog: Congratulations | Wow! You have beaten the entire game", asked);
@@ -134,8 +142,7 @@ namespace Tests {
 			play.Do ("answer no");
 			Assert.InRange (HoursToReview (), 23.9, 24.1);
 			ReviewDue (-1);
-			play.Do ("swipe SOUP", "swipe OPUS", "swipe UPS", "wait 2");
-			Assert.Contains ("Announcement Label: Next Café in 1 Level", play.Printed);
+			Assert.Contains ("Announcement Label: Next Café in 6 Levels", play.Solve (2, 1, 1));
 			Assert.Contains ("popup: JP Review", play.Screen);
 			play.Do ("click \"Star 4\"");
 			Assert.Contains ("open url: market://details?id=com.telvanex.apollo7", play.Do ("answer yes"));

@@ -4,12 +4,6 @@ using Xunit;
 
 namespace Tests {
 	public class LaunchTests {
-		// Every word of pack 1, then on to pack 2 through the pack-complete and pack-intro boards.
-		static readonly string[] _packOne = {
-			"swipe CAT", "swipe ACT", "wait 3", "swipe TEA", "swipe EAT", "swipe ATE", "wait 3",
-			"swipe NOW", "swipe OWN", "swipe WON", "wait 5", "click \"Pack Complete Button\"", "click \"Pack Intro Button\""
-		};
-
 		static string Line (Play play, string name) {
 			return play.Screen.Split ('\n').First (l => l.StartsWith (name + ": ")).Trim ();
 		}
@@ -85,8 +79,8 @@ namespace Tests {
 		[Fact]
 		public void RelaunchRestoresPackLevelHintsPointsSoundAndSolvedWords () {
 			Play play = new Play ().Onboarded ();
-			play.Do (_packOne);
-			play.Do ("swipe SOUP", "click \"Menu Button\"", "click \"Menu Settings Button\"",
+			play.Solve (1, 1, 3);
+			play.Do ("click \"Pack Complete Button\"", "click \"Pack Intro Button\"", "swipe SOUP", "click \"Menu Button\"", "click \"Menu Settings Button\"",
 				"click \"Music Switch\"", "click \"Sound Effects Switch\"", "click \"Settings Close Button\"");
 			string before = play.Screen;
 			Assert.Contains ("Game Level Title: Italian Café #1", before);
@@ -106,18 +100,14 @@ namespace Tests {
 
 		[Fact]
 		public void ASavedPackPastTheTitlesFallsBackToTheLastPackAndLevel () {
-			Play play = new Play ().Onboarded ();
-			play.Do (_packOne);
-			play.Do ("swipe SOUP", "swipe OPUS", "swipe UPS", "wait 3",
-				"swipe STAR", "swipe RATS", "swipe ARTS", "swipe ART", "swipe RAT", "swipe TAR", "swipe SAT", "wait 5",
-				"click \"Pack Complete Button\"", "click \"Pack Intro Button\"",
-				"swipe EAST", "swipe SEAT", "swipe EATS", "swipe TEAS", "swipe SEA", "swipe EAT", "swipe TEA", "wait 3",
-				"swipe PLAN", "swipe NAP", "swipe PAN", "swipe PAL", "swipe LAP", "wait 5",
-				"click \"Pack Complete Button\"", "answer no");
+			Play play = Play.At (3, 7);
+			play.Solve (3, 7, 1);
+			play.Do ("click \"Pack Complete Button\"", "answer no");
 			Assert.Contains ("screen: Home", play.Screen);
 			// The whole game done: play pack 3's first level again.
-			play.Do ("click \"Home Play Button\"", "click \"Pack Cell(Clone)\" 3", "click \"Level Cell(Clone)\" 1",
-				"swipe EAST", "swipe SEAT", "swipe EATS", "swipe TEAS", "swipe SEA", "swipe EAT", "swipe TEA", "wait 3", "quit");
+			play.Do ("click \"Home Play Button\"", "click \"Pack Cell(Clone)\" 3", "click \"Letter Soup Cafe Logo\"", "click \"Level Cell(Clone)\" 1");
+			play.Solve (3, 1, 1);
+			play.Do ("quit");
 			Assert.Equal (4, CryptoPlayerPrefs.GetInt ("currentPack"));
 
 			Play again = play.Relaunch ();

@@ -5,13 +5,13 @@ namespace Tests {
 	public class NavigationTests {
 		const string Rows = "Pack Title: American Café\nPack Max Letters: 3 Letter Max\nPack Experience: Experience: 0pts\n"
 			+ "Pack Title: Italian Café\nPack Max Letters: 4 Letter Max\nPack Experience: Experience: 3pts\n"
-			+ "Pack Title: Mexican Café\nPack Max Letters: 4 Letter Max\nPack Experience: Experience: 5pts\n";
+			+ "Pack Title: Mexican Café\nPack Max Letters: 4 Letter Max\nPack Experience: Experience: 10pts\n";
 
 		/// <summary>Pack 1 played through: pack 2 is the saved one and the game is on its first level.</summary>
 		static Play PackOneDone () {
 			Play play = new Play ().Onboarded ();
-			play.Do ("swipe CAT", "swipe ACT", "wait 3", "swipe TEA", "swipe EAT", "swipe ATE", "wait 3", "swipe NOW", "swipe OWN", "swipe WON", "wait 3",
-				"click \"Pack Complete Button\"", "click \"Pack Intro Button\"");
+			play.Solve (1, 1, 3);
+			play.Do ("click \"Pack Complete Button\"", "click \"Pack Intro Button\"");
 			Assert.Contains ("Game Level Title: Italian Café #1", play.Screen);
 			return play;
 		}
@@ -21,7 +21,7 @@ namespace Tests {
 			Play play = new Play ().Onboarded ();
 			play.Do ("swipe CAT", "swipe ACT", "wait 3", "back");
 			Assert.Contains ("--- Main | screen: Home | popup: none\nHome Points Label: Experience\nHome Sophistication Total: 1\n"
-				+ "Home Position Text: Dishwasher\nHome Progress Percentage: 14%\nHome Hints Label: Hints\nHome Hints Total: 6\n"
+				+ "Home Position Text: Dishwasher\nHome Progress Percentage: 5%\nHome Hints Label: Hints\nHome Hints Total: 6\n"
 				+ "Home Version and Copyright: Letter Soup v1.0 © " + DateTime.Now.Year + " Telvanex, LLC\n", play.Screen);
 			Assert.Contains ("popup: Store Panel", play.Do ("click \"Home Store Button\""));
 			play.Do ("back", "back"); // the store's close offers free hints
@@ -36,7 +36,7 @@ namespace Tests {
 		public void PackListLocksPacksPastTheSavedOneAndAnOpenPackSlidesInItsLevelsBackgroundAndMusic () {
 			Play play = PackOneDone ();
 			play.Do ("click \"Menu Button\"", "click \"Menu Home Button\"");
-			Assert.Contains ("Home Progress Percentage: 42%", play.Screen); // 3 of 7 levels, once the saved pack moved on
+			Assert.Contains ("Home Progress Percentage: 17%", play.Screen); // 3 of 17 levels
 			play.Do ("click \"Home Play Button\"");
 			Assert.Contains ("screen: Pack Select | popup: none\n" + Rows + "background: a7_bg2 | music: a7_msc3 playing", play.Screen);
 			play.Do ("click \"Pack Cell(Clone)\" 3");
@@ -66,6 +66,7 @@ namespace Tests {
 			Assert.Contains ("screen: Level Select", play.Do ("back"));
 			Assert.Contains ("screen: Pack Select", play.Do ("click \"Back Button\""));
 			Assert.Contains ("screen: Home", play.Do ("click \"Back Button\""));
+			Assert.DoesNotContain ("exception", play.Log);
 			play.Do ("click \"Home Settings Button\"");
 			Assert.Contains ("screen: Home | popup: none", play.Do ("back"));
 			Assert.DoesNotContain ("dialog:", play.Printed);

@@ -107,8 +107,8 @@ namespace Tests {
 			Assert.Contains ("message: Error", play.Do ("redeem 5 a7android-gems", "answer yes"));
 			Assert.Contains ("Current Hint Count: +10", play.Screen);
 
-			Assert.Contains ("message: Success | Your progress has been restored! Please re-launch the app.", play.Do ("redeem 7 a7android-progress"));
-			Assert.Equal ("3,2 points 7 bonus 6", Progress ());
+			Assert.Contains ("message: Success | Your progress has been restored! Please re-launch the app.", play.Do ("redeem 12 a7android-progress"));
+			Assert.Equal ("3,2 points 12 bonus 6", Progress ());
 			play.Do ("answer yes");
 			Assert.True (play.ended);
 			Play again = play.Relaunch ();
@@ -121,7 +121,7 @@ namespace Tests {
 			Play play = new Play ().Onboarded ();
 			play.Do ("swipe CAT", "swipe ACT", "wait 5");
 			Assert.Equal ("1,2 points 1 bonus 0", Progress ());
-			foreach (string amount in new[] { "1", "2", "8" }) {
+			foreach (string amount in new[] { "1", "2", "18" }) {
 				Assert.DoesNotContain ("message:", play.Do ("redeem " + amount + " a7android-progress"));
 				Assert.Equal ("1,2 points 1 bonus 0", Progress ());
 			}

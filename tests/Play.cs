@@ -1,5 +1,6 @@
 // A host session on a fresh prefs file, driven by the host's own commands; tests read what it prints.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using Host;
 using Xunit;
@@ -8,7 +9,15 @@ using Xunit;
 
 namespace Tests {
 	public class Play {
+		/// <summary>Every level's words, pack by pack, as the level data holds them.</summary>
+		static readonly string[][] _words = {
+			new[] { "CAT ACT", "TEA EAT ATE", "NOW OWN WON" },
+			new[] { "SOUP OPUS UPS", "STAR RATS ARTS ART RAT TAR SAT", "LIPS SLIP LIP SIP", "NOTE TONE ONE TEN TOE", "LIME MILE LIE", "NAME MEAN MAN MEN", "PAST TAPS SPAT SAP TAP" },
+			new[] { "EAST SEAT EATS TEAS SEA EAT TEA", "PLAN NAP PAN PAL LAP", "TACO COAT OAT COT", "BEAN BAN NAB", "RICE ICE IRE", "CORN CON NOR", "MEAT TEAM MATE TAME MAT" }
+		};
+
 		readonly StringWriter _output = new StringWriter ();
+		readonly StringWriter _log = new StringWriter ();
 		readonly Session _session;
 		int _mark;
 
@@ -17,6 +26,7 @@ namespace Tests {
 		public Play (string prefsFile = null) {
 			prefs = prefsFile ?? Path.Combine (Path.GetTempPath (), "a7-test-" + Guid.NewGuid ().ToString ("N") + ".txt");
 			Environment.SetEnvironmentVariable ("A7_PREFS", prefs);
+			UnityEngine.Engine.Log = _log;
 			_session = new Session (_output);
 			_session.Start ();
 		}
@@ -34,6 +44,9 @@ namespace Tests {
 
 		public string Printed { get { return _output.ToString ().Substring (_mark); } }
 
+		/// <summary>The player log: Debug.Log and script exceptions.</summary>
+		public string Log { get { return _log.ToString (); } }
+
 		/// <summary>The last screen printed.</summary>
 		public string Screen {
 			get {
@@ -50,6 +63,35 @@ namespace Tests {
 		public Play Onboarded () {
 			Do ("click \"JP Onboard\"", "click \"JP Onboard\"", "click \"JP Onboard\"");
 			return this;
+		}
+
+		/// <summary>An onboarded app relaunched with its saved progress at that pack and level.</summary>
+		public static Play At (int pack, int level) {
+			Play play = new Play ().Onboarded ();
+			CryptoPlayerPrefs.SetInt ("currentPack", pack);
+			CryptoPlayerPrefs.SetInt ("currentLevel", level);
+			CryptoPlayerPrefs.Save ();
+			return play.Relaunch ();
+		}
+
+		/// <summary>Solves every word of that many levels from the given one on, through the pack-complete
+		/// and pack-intro boards between packs; returns what they printed.</summary>
+		public string Solve (int pack, int level, int count) {
+			List<string> commands = new List<string> ();
+			for (int i = 0; i < count; i++) {
+				if (level > _words [pack - 1].Length) {
+					commands.Add ("click \"Pack Complete Button\"");
+					commands.Add ("click \"Pack Intro Button\"");
+					pack++;
+					level = 1;
+				}
+				foreach (string word in _words [pack - 1] [level - 1].Split (' ')) {
+					commands.Add ("swipe " + word);
+				}
+				commands.Add ("wait 3");
+				level++;
+			}
+			return Do (commands.ToArray ());
 		}
 	}
 }

@@ -4,15 +4,6 @@ using Xunit;
 
 namespace Tests {
 	public class PlayLevelTests {
-		/// <summary>An onboarded player whose saved progress is the first level of the given pack, relaunched.</summary>
-		static Play AtPack (int pack) {
-			Play play = new Play ().Onboarded ();
-			CryptoPlayerPrefs.SetInt ("currentPack", pack);
-			CryptoPlayerPrefs.SetInt ("currentLevel", 1);
-			CryptoPlayerPrefs.Save ();
-			return play.Relaunch ();
-		}
-
 		static string[] Bowl (Play play) {
 			return play.Screen.Split ('\n').First (l => l.StartsWith ("bowl: ")).Substring (6).Trim ().Split (' ');
 		}
@@ -57,6 +48,13 @@ namespace Tests {
 			Assert.Contains ("American Café #1", play.Screen);
 			Assert.DoesNotContain ("Hints Rewarded", play.Do ("swipe CAT"));
 			Assert.Contains ("Current Hint Count: +6", play.Screen);
+
+			// Level 1 again, with the saved progress at level 1 of a later pack.
+			Play later = Play.At (2, 1);
+			later.Do ("click \"Menu Button\"", "click \"Menu Home Button\"", "click \"Home Play Button\"", "click \"Pack Cell(Clone)\"", "click \"Level Cell(Clone)\"");
+			Assert.Contains ("American Café #1", later.Screen);
+			Assert.DoesNotContain ("Hints Rewarded", later.Do ("swipe CAT"));
+			Assert.Contains ("Current Hint Count: +5", later.Screen);
 
 			Play completed = new Play ().Onboarded ();
 			CryptoPlayerPrefs.SetString ("gameCompletedBefore", "true");
@@ -118,7 +116,7 @@ namespace Tests {
 
 		[Fact]
 		public void SameWrongWordTwiceOnPackThreeOpensTheDictionaryDisclaimer () {
-			Play play = AtPack (3);
+			Play play = Play.At (3, 1);
 			Assert.Contains ("Mexican Café #1", play.Screen);
 			play.Do ("swipe SET");
 			Assert.Contains ("popup: none", play.Screen);
@@ -135,7 +133,7 @@ namespace Tests {
 			Play early = new Play ().Onboarded ();
 			Assert.DoesNotContain ("Disclaimer", early.Do ("swipe TCA", "swipe TCA"));
 
-			Play play = AtPack (3);
+			Play play = Play.At (3, 1);
 			CryptoPlayerPrefs.SetString ("dateOfLastDictionaryDisclaimer", DateTime.UtcNow.AddHours (-23).ToString ());
 			CryptoPlayerPrefs.SetInt ("dictionaryDisclaimerCount", 1);
 			Assert.DoesNotContain ("Disclaimer", play.Do ("swipe SET", "swipe SET"));
@@ -153,7 +151,7 @@ namespace Tests {
 
 		[Fact]
 		public void LongWordAfterALongPauseOrAHintShowsThePraise () {
-			Play play = AtPack (2);
+			Play play = Play.At (2, 1);
 			Assert.Contains ("Italian Café #1", play.Screen);
 			play.Do ("wait 31");
 			Assert.Contains ("praise: a7_kSuperlative", play.Do ("swipe SOUP"));
@@ -164,7 +162,7 @@ namespace Tests {
 
 		[Fact]
 		public void PraiseNeedsALongWordAndThreeWrongGuesses () {
-			Play play = AtPack (3);
+			Play play = Play.At (3, 1);
 			Assert.DoesNotContain ("praise", play.Do ("swipe EAST"));
 			Assert.DoesNotContain ("praise", play.Do ("swipe SET", "swipe TAS", "swipe SAT", "swipe SEA"));
 			Assert.DoesNotContain ("praise", play.Do ("swipe SET", "swipe TAS", "swipe SEAT"));

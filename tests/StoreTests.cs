@@ -17,15 +17,7 @@ namespace Tests {
 
 		/// <summary>Plays packs 1 and 2 through, up to pack 3's intro; returns what that printed.</summary>
 		static string PlayToPackThreeIntro (Play play) {
-			return play.Do ("swipe CAT", "swipe ACT", "wait 3", "swipe TEA", "swipe EAT", "swipe ATE", "wait 3",
-				"swipe NOW", "swipe OWN", "swipe WON", "wait 3", "click \"Pack Complete Button\"", "click \"Pack Intro Button\"",
-				"swipe SOUP", "swipe OPUS", "swipe UPS", "wait 3",
-				"swipe STAR", "swipe RATS", "swipe ARTS", "swipe ART", "swipe RAT", "swipe TAR", "swipe SAT", "wait 3",
-				"click \"Pack Complete Button\"");
-		}
-
-		static string FinishPackThreeLevelOne (Play play) {
-			return play.Do ("swipe EAST", "swipe SEAT", "swipe EATS", "swipe TEAS", "swipe SEA", "swipe EAT", "swipe TEA", "wait 3");
+			return play.Solve (1, 1, 10) + play.Do ("click \"Pack Complete Button\"");
 		}
 
 		[Fact]
@@ -137,7 +129,7 @@ namespace Tests {
 			Assert.True (DateTime.TryParse (CryptoPlayerPrefs.GetString ("lastInterstitialTimeStamp"), out shown));
 			Assert.True (DateTime.UtcNow - shown < TimeSpan.FromMinutes (1));
 
-			string next = FinishPackThreeLevelOne (play);
+			string next = play.Solve (3, 1, 1);
 			Assert.Contains ("Game Level Title: Mexican Café #2", play.Screen);
 			Assert.DoesNotContain ("ad: interstitial", next);
 		}
@@ -153,7 +145,7 @@ namespace Tests {
 			PlayedMinutes (launched, 121);
 			AndroidInAppPurchaseManager.TestPurchasesPaid = true;
 			play.Do ("click \"Store Button\"", "click \"10 Hints\"", "click \"Free Hints Close Button\"");
-			Assert.DoesNotContain ("ad: ", FinishPackThreeLevelOne (play));
+			Assert.DoesNotContain ("ad: ", play.Solve (3, 1, 1));
 			Assert.Contains ("Game Level Title: Mexican Café #2", play.Screen);
 		}
 	}

@@ -1101,7 +1101,7 @@ CandyBase.DebugLog ("LOADED SOLVED (" + countSolvedChars + "): " + _currentSolve
 							Sprite superlativeSprite = _superlativeSprites ["a7_superlative" + superlativeIndex];
 							if (isOpenLevel) {
 								int soph = CryptoPlayerPrefs.GetInt ("totalSophistication");
-								int packLevelsCountDisplay = Main.MainInstance ().LevelsCountAtPackAndLevel (packCopy, currentLevel);
+								int packLevelsCountDisplay = Main.MainInstance ().LevelsCountAtPackAndLevel (packCopy, currentLevel + 1);
 								string prevRank = Main.MainInstance ().PositionForGameLevelsCompleted (packLevelsCountDisplay - 1);
 								string rank = Main.MainInstance ().PositionForGameLevelsCompleted (packLevelsCountDisplay);
 								bool promotion = !rank.Equals (prevRank);
