@@ -3,8 +3,6 @@ using Xunit;
 
 namespace Tests {
 	public class FinishTests {
-		static readonly string[] ToPackOne = { "click \"Menu Button\"", "click \"Menu Home Button\"", "click \"Home Play Button\"", "click \"Pack Cell(Clone)\"" };
-
 		static void ReviewDue (int hours) {
 			CryptoPlayerPrefs.SetString ("reviewRopeTimeThreshold", DateTime.UtcNow.AddHours (hours).ToString ());
 			CryptoPlayerPrefs.Save ();
@@ -54,7 +52,7 @@ namespace Tests {
 		[Fact]
 		public void ReplayingAnEarlierLevelShowsNoPointsAndKeepsProgress () {
 			Play play = Play.At (1, 3);
-			play.Do (ToPackOne);
+			play.Do (Play.ToPackOne);
 			play.Do ("click \"Level Cell(Clone)\" 1");
 			Assert.Contains ("Game Level Title: American Café #1", play.Screen);
 			string summary = play.Do ("swipe CAT", "swipe ACT");
@@ -103,7 +101,7 @@ namespace Tests {
 		[Fact]
 		public void ReplayingAnEarlierPacksLastLevelQueuesNoHintsAndKeepsProgress () {
 			Play play = Play.At (2, 2);
-			play.Do (ToPackOne);
+			play.Do (Play.ToPackOne);
 			play.Do ("click \"Level Cell(Clone)\" 3");
 			string summary = play.Solve (1, 3, 1);
 			Assert.DoesNotContain ("Experience Points", summary);

@@ -61,7 +61,8 @@ namespace Tests {
 		[Fact]
 		public void BackGoesOneScreenAtATimeTheBackKeyClosesAPopupAndOnHomeAsksToQuit () {
 			Play play = new Play ().Onboarded ();
-			play.Do ("click \"Menu Button\"", "click \"Menu Home Button\"", "click \"Home Play Button\"", "click \"Pack Cell(Clone)\"", "click \"Level Cell(Clone)\"");
+			play.Do (Play.ToPackOne);
+			play.Do ("click \"Level Cell(Clone)\"");
 			Assert.Contains ("screen: Game", play.Screen);
 			Assert.Contains ("screen: Level Select", play.Do ("back"));
 			Assert.Contains ("screen: Pack Select", play.Do ("click \"Back Button\""));

@@ -16,6 +16,9 @@ namespace Tests {
 			new[] { "EAST SEAT EATS TEAS SEA EAT TEA", "PLAN NAP PAN PAL LAP", "TACO COAT OAT COT", "BEAN BAN NAB", "RICE ICE IRE", "CORN CON NOR", "MEAT TEAM MATE TAME MAT" }
 		};
 
+		/// <summary>From the game through the menu and Home to pack 1's level list.</summary>
+		public static readonly string[] ToPackOne = { "click \"Menu Button\"", "click \"Menu Home Button\"", "click \"Home Play Button\"", "click \"Pack Cell(Clone)\"" };
+
 		readonly StringWriter _output = new StringWriter ();
 		readonly StringWriter _log = new StringWriter ();
 		readonly Session _session;

@@ -44,14 +44,16 @@ namespace Tests {
 			Play play = new Play ().Onboarded ();
 			play.Do ("swipe ACT", "swipe CAT", "wait 3");
 			Assert.Contains ("American Café #2", play.Screen);
-			play.Do ("click \"Menu Button\"", "click \"Menu Home Button\"", "click \"Home Play Button\"", "click \"Pack Cell(Clone)\"", "click \"Level Cell(Clone)\"");
+			play.Do (Play.ToPackOne);
+			play.Do ("click \"Level Cell(Clone)\"");
 			Assert.Contains ("American Café #1", play.Screen);
 			Assert.DoesNotContain ("Hints Rewarded", play.Do ("swipe CAT"));
 			Assert.Contains ("Current Hint Count: +6", play.Screen);
 
 			// Level 1 again, with the saved progress at level 1 of a later pack.
 			Play later = Play.At (2, 1);
-			later.Do ("click \"Menu Button\"", "click \"Menu Home Button\"", "click \"Home Play Button\"", "click \"Pack Cell(Clone)\"", "click \"Level Cell(Clone)\"");
+			later.Do (Play.ToPackOne);
+			later.Do ("click \"Level Cell(Clone)\"");
 			Assert.Contains ("American Café #1", later.Screen);
 			Assert.DoesNotContain ("Hints Rewarded", later.Do ("swipe CAT"));
 			Assert.Contains ("Current Hint Count: +5", later.Screen);
