@@ -188,22 +188,22 @@ namespace UnityEngine {
 		/// <summary>The app quits as Unity's does: OnApplicationQuit to the scripts that have it, the prefs
 		/// written to disk, then the host ends the run.</summary>
 		public static void Quit () {
-			foreach (Component component in _components.ToArray ()) {
-				MonoBehaviour behaviour = component as MonoBehaviour;
-				if (behaviour != null && behaviour.awoken && Runs (behaviour)) {
-					Call (behaviour, "OnApplicationQuit");
-				}
-			}
+			SendToRunning ("OnApplicationQuit");
 			PlayerPrefs.Save ();
 			quitRequested = true;
 		}
 
 		/// <summary>The app goes to the background (true) or comes back (false).</summary>
 		public static void SetPaused (bool paused) {
+			SendToRunning ("OnApplicationPause", paused);
+		}
+
+		/// <summary>Calls the method on every awake component that runs, as Unity sends app events.</summary>
+		static void SendToRunning (string method, params object[] args) {
 			foreach (Component component in _components.ToArray ()) {
 				MonoBehaviour behaviour = component as MonoBehaviour;
 				if (behaviour != null && behaviour.awoken && Runs (behaviour)) {
-					Call (behaviour, "OnApplicationPause", paused);
+					Call (behaviour, method, args);
 				}
 			}
 		}
