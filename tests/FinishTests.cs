@@ -127,6 +127,11 @@ namespace Tests {
 			Assert.Equal ("true", CryptoPlayerPrefs.GetString ("gameCompletedBefore"));
 			Assert.Contains ("open url: mailto:", play.Do ("answer yes"));
 			Assert.Contains ("screen: Home | popup: none", play.Screen);
+
+			// Replaying, with a last-ad time that does not read as a date, leaves the level playable.
+			CryptoPlayerPrefs.SetString ("lastInterstitialTimeStamp", "never");
+			play.Do ("click \"Home Play Button\"", "click \"Pack Cell(Clone)\"", "click \"Level Cell(Clone)\" 1", "swipe CAT");
+			Assert.Contains ("words: CAT*", play.Screen);
 		}
 
 		[Fact]

@@ -192,7 +192,7 @@ namespace Telvanex.A7
 
             if(gameTotal != 0) // avoid dividing by zero
             {
-                percent = Mathf.RoundToInt((100 * currentLevelsPassed) / gameTotal);
+                percent = Mathf.RoundToInt((100f * currentLevelsPassed) / gameTotal);
             }
 
             return percent;
@@ -790,6 +790,7 @@ namespace Telvanex.A7
                     new Dictionary<string, string>{
                             {"Type", "Interstitial"}
                             });
+                UnblockInteraction();
                 return;
             }
 
