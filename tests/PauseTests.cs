@@ -79,22 +79,23 @@ namespace Tests {
 		}
 
 		[Fact]
-		public void TheDeepRewardIsGrantedOnceAtLaunchAndNotBeforeItsDate () {
+		public void TheDeepRewardIsGrantedOnceAtLaunchOnTopOfPendingHintsAndNotBeforeItsDate () {
 			Play play = new Play ().Onboarded ();
 			play.Do ("pause");
 			SaveDeepDate (3600);
 			Assert.DoesNotContain ("Deep Local Notification", play.Do ("resume"));
 			Assert.Equal (0, CryptoPlayerPrefs.GetInt ("deepNotificationHintsAwarded"));
 
+			CryptoPlayerPrefs.SetInt ("hintsRewardedNeededToBeDisplayed", 2); // still pending from before
 			SaveDeepDate (-60);
 			Play again = play.Relaunch ();
 			Assert.Contains ("event: Hints Rewarded - Deep Local Notification", again.Printed);
-			Assert.Contains ("Current Hint Count: +8", again.Screen);
+			Assert.Contains ("Current Hint Count: +10", again.Screen);
 			Assert.Equal (3, CryptoPlayerPrefs.GetInt ("deepNotificationHintsAwarded"));
 
 			Play third = again.Relaunch ();
 			Assert.DoesNotContain ("Deep Local Notification", third.Printed);
-			Assert.Contains ("Current Hint Count: +8", third.Screen);
+			Assert.Contains ("Current Hint Count: +10", third.Screen);
 			Assert.Equal (3, CryptoPlayerPrefs.GetInt ("deepNotificationHintsAwarded"));
 		}
 

@@ -356,8 +356,9 @@ namespace Telvanex.A7
 
 				CandyBase.LogFlurryEvent("Hints Rewarded - Deep Local Notification");
 				CryptoPlayerPrefs.SetInt("deepNotificationHintsAwarded", CryptoPlayerPrefs.GetInt("deepNotificationHintsAwarded") + hintsRewardedForDeepNotification);
-				// Adds to the pending-display count through the setter, which persists it.
-				hintsRewardedNeededToBeDisplayed += hintsRewardedForDeepNotification;
+				// Adds to the saved pending-display count (LoadSavedGame has not read it yet)
+				// through the setter, which persists it.
+				hintsRewardedNeededToBeDisplayed = CryptoPlayerPrefs.GetInt("hintsRewardedNeededToBeDisplayed") + hintsRewardedForDeepNotification;
 			}
 			
 			CryptoPlayerPrefs.SetString("deepNotificationDate", string.Empty);
