@@ -231,8 +231,10 @@ namespace Telvanex
 				CandyBase.instance.ShowBanner ();
 			}
 
-			// Reset so a later slide-in of this scene can hide its covered scene again.
+			// Reset so a later slide-in of this scene can hide its covered scene again, and a
+			// later ordinary slide-out is not taken for a leaving cover.
 			_coverSlideOutStarted = false;
+			_oldPreviousWasCover = false;
 		}
 
 

@@ -115,6 +115,7 @@ namespace Telvanex.A7
             {
                 Destroy(child.gameObject);
             }
+            _levelCells.Clear();
 
             float topPosition = 0;
             for (int i = 0; i < 65; i++)

@@ -84,6 +84,7 @@ namespace Telvanex.A7
 				// while the new ones are added.
 				GameObject.Destroy (child.gameObject);
 			}
+			_packCells.Clear ();
 
 			int total_packs = Main.MainInstance ().TotalPacks ();
 			int packNumber = 1;
