@@ -21,7 +21,7 @@ namespace Tests {
 			Play play = new Play ().Onboarded ();
 			play.Do ("swipe CAT", "swipe ACT", "wait 3", "back");
 			Assert.Contains ("--- Main | screen: Home | popup: none\nHome Points Label: Experience\nHome Sophistication Total: 1\n"
-				+ "Home Position Text: Dishwasher\nHome Progress Percentage: 5%\nHome Hints Label: Hints\nHome Hints Total: 6\n"
+				+ "Home Position Text: Dishwasher\nHome Progress Percentage: 6%\nHome Hints Label: Hints\nHome Hints Total: 6\n"
 				+ "Home Version and Copyright: Letter Soup v1.0 © " + DateTime.Now.Year + " Telvanex, LLC\n", play.Screen);
 			Assert.Contains ("popup: Store Panel", play.Do ("click \"Home Store Button\""));
 			play.Do ("back", "back"); // the store's close offers free hints
@@ -36,7 +36,7 @@ namespace Tests {
 		public void PackListLocksPacksPastTheSavedOneAndAnOpenPackSlidesInItsLevelsBackgroundAndMusic () {
 			Play play = PackOneDone ();
 			play.Do ("click \"Menu Button\"", "click \"Menu Home Button\"");
-			Assert.Contains ("Home Progress Percentage: 17%", play.Screen); // 3 of 17 levels
+			Assert.Contains ("Home Progress Percentage: 18%", play.Screen); // 3 of 17 levels, 17.6%
 			play.Do ("click \"Home Play Button\"");
 			Assert.Contains ("screen: Pack Select | popup: none\n" + Rows + "background: a7_bg2 | music: a7_msc3 playing", play.Screen);
 			play.Do ("click \"Pack Cell(Clone)\" 3");

@@ -47,7 +47,7 @@ namespace Telvanex.A7
                     card.transform.localScale = new Vector3(1, 1, 1);
 
                     // Calculate initial position which should center the entire row of things
-                    float initialPosX = card.GetComponent<RectTransform>().sizeDelta.x / 2.0f - (((this._totalCards) * (1.0f + percentageMargin)) - 1) * card.GetComponent<RectTransform>().sizeDelta.x / 2.0f;
+                    float initialPosX = card.GetComponent<RectTransform>().sizeDelta.x / 2.0f - (((this._totalCards) * (1.0f + percentageMargin)) - percentageMargin) * card.GetComponent<RectTransform>().sizeDelta.x / 2.0f;
                     float relativePosX = initialPosX + i * (1.0f + percentageMargin) * card.GetComponent<RectTransform>().sizeDelta.x;
                     card.transform.localPosition = new Vector3(relativePosX, 0.0f, 0.0f);
 

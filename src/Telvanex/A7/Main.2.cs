@@ -27,10 +27,10 @@ namespace Telvanex.A7
 				int levelsCompleted = LevelsCountAtPackAndLevel(CryptoPlayerPrefs.GetInt("currentPack"), CryptoPlayerPrefs.GetInt("currentLevel"));
 				Home.instance.positionText.text = PositionForGameLevelsCompleted(levelsCompleted);
 
-				// Integer division happens before rounding, so the percent is truncated: 7 of 30
-				// levels gives 700 / 30 = 23, never 23.3. The zero check guards against running
-				// before LoadGameData fills the level count.
-				int progressPercent = _totalGameLevels == 0 ? 0 : Mathf.RoundToInt(100 * levelsCompleted / _totalGameLevels);
+				// The percent is rounded to the nearest whole: 7 of 30 levels gives 23.3, so 23,
+				// and 8 of 30 gives 26.7, so 27. The zero check guards against running before
+				// LoadGameData fills the level count.
+				int progressPercent = _totalGameLevels == 0 ? 0 : Mathf.RoundToInt(100f * levelsCompleted / _totalGameLevels);
 				Home.instance.progressPercentText.text = string.Empty + progressPercent + "%";
 
 				// Maps 0–100% onto a half turn: 0% gives 90 degrees, 50% gives 0, 100% gives -90.
@@ -756,7 +756,7 @@ namespace Telvanex.A7
 
 			// The close button shifts by half the size change, keeping it pinned to the top-right
 			// corner.
-			var x2 = cbTransform.localPosition.x + (oldWidth - newWidth) / 2f;
+			var x2 = cbTransform.localPosition.x + (newWidth - oldWidth) / 2f;
 			var y = cbTransform.localPosition.y + (newHeight - oldHeight) / 2f;
 			cbTransform.localPosition = new Vector3(x2, y, cbTransform.localPosition.z);
 
