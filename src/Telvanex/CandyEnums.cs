@@ -3,7 +3,7 @@ using DG.Tweening;
 
 namespace Telvanex
 {
-	#region EnumCasefiles
+	#region Enums
 	/// <summary>
 	/// NONE means no rewarded video vendor is picked, so the free-hints panel is skipped.
 	/// </summary>

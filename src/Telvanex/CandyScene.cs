@@ -13,7 +13,7 @@ namespace Telvanex
 
 		public event CandySceneCovered SignalCandySceneCovered;
 
-		public event CandySceneCovered SignalCandySceneUnCovered;
+		public event CandySceneUnCovered SignalCandySceneUnCovered;
 
 		/// <summary>
 		/// Default used when a slide method receives the -1 duration value.

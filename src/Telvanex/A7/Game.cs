@@ -108,7 +108,7 @@ namespace Telvanex.A7 {
 				_wasTouched = value;
 			}
 		}
-		UnityEngine.UI.Button _stirButtonButton;
+		UnityEngine.UI.Button _stirButton;
 		int _stirPopCount;
 		public int stirPopCount {
 			get { 
@@ -119,7 +119,7 @@ namespace Telvanex.A7 {
 				// Stir sets this to the number of noodles. When it drops back to zero, the stir
 				// button and interaction are released again.
 				if (_stirPopCount == 0) {
-					_stirButtonButton.interactable = true;
+					_stirButton.interactable = true;
 					CandyBase.UnblockInteraction ();
 				}
 			}
@@ -154,7 +154,7 @@ namespace Telvanex.A7 {
 			_devButton = GameObject.Find ("Dev Advance Button");
 			_soupBowl = GameObject.Find ("Soup Bowl");
 			_jpHand = GameObject.Find ("JP's Hand");
-			_stirButtonButton = GameObject.Find ("Stir Button").GetComponent<UnityEngine.UI.Button> ();
+			_stirButton = GameObject.Find ("Stir Button").GetComponent<UnityEngine.UI.Button> ();
 
 			currentWord = string.Empty;
 			_dragging = false;
@@ -358,8 +358,8 @@ namespace Telvanex.A7 {
 			// Saved progress is reused only when its stored level definition still equals the
 			// current one. Otherwise fresh letters and keyword are taken and saved at once.
 			if (Main.MainInstance ().gameState [gameStateKey] != null && levelDefinition.Equals ((string)Main.MainInstance().gameState[gameStateKey]["levelDefinition"])) {
-				int countSolvedChars = Main.MainInstance ().gameState [gameStateKey] ["solved"] == null ? 0 : ((SimpleJSON_Candy.JSONArray) Main.MainInstance().gameState[gameStateKey]["solved"]).Count;
-				for (int i = 0; i < countSolvedChars; i++) {
+				int countSolved = Main.MainInstance ().gameState [gameStateKey] ["solved"] == null ? 0 : ((SimpleJSON_Candy.JSONArray) Main.MainInstance().gameState[gameStateKey]["solved"]).Count;
+				for (int i = 0; i < countSolved; i++) {
 					_currentSolved.Add ((string)((SimpleJSON_Candy.JSONArray) Main.MainInstance().gameState[gameStateKey]["solved"])[i]);
 				}
 
@@ -375,7 +375,7 @@ namespace Telvanex.A7 {
 					
 				_currentKeyword = (string)Main.MainInstance ().gameState[gameStateKey] ["keyword"];
 
-CandyBase.DebugLog ("LOADED SOLVED (" + countSolvedChars + "): " + _currentSolved + "\nLOADED HINTS (" + _currentHints.Keys.Count + "): " + _currentHints + "\nLOADED CHARS (" + countChars + "): " + _currentChars + "\nKEYWORD: " + _currentKeyword);
+CandyBase.DebugLog ("LOADED SOLVED (" + countSolved + "): " + _currentSolved + "\nLOADED HINTS (" + _currentHints.Keys.Count + "): " + _currentHints + "\nLOADED CHARS (" + countChars + "): " + _currentChars + "\nKEYWORD: " + _currentKeyword);
 			} else {
 				_currentChars = (string[])Main.MainInstance ().GetCharsForPackAndLevel (pack, level).Clone ();
 				_currentKeyword = Main.MainInstance ().GetKeywordForPackAndLevel (pack, level);
@@ -926,7 +926,7 @@ CandyBase.DebugLog ("LOADED SOLVED (" + countSolvedChars + "): " + _currentSolve
 				}
 				SaveGame ();
 			} else {
-				_stirButtonButton.interactable = true;
+				_stirButton.interactable = true;
 			}
 		}
 
@@ -1374,10 +1374,10 @@ CandyBase.DebugLog ("LOADED SOLVED (" + countSolvedChars + "): " + _currentSolve
 					((Main)Main.instance).PlaySoundEffect (GameObject.Find ("PackIntro Canvas").GetComponent<AudioSource> ().clip);
 					Destroy (packIntro);
 					FadeInNewLevel ();
-					float _toGameTransitionTime = 0.25f;
+					float toGameTransitionTime = 0.25f;
 					float toGameTransitionDelay = 0.65f;
 					Vector3 blackboardFrom = new Vector3 (0f, _blackBoardY, 0f);
-					_blackboard.transform.DOMove(blackboardFrom, _toGameTransitionTime).SetDelay(toGameTransitionDelay).SetEase (Ease.OutBack);
+					_blackboard.transform.DOMove(blackboardFrom, toGameTransitionTime).SetDelay(toGameTransitionDelay).SetEase (Ease.OutBack);
 				});
 			});
 			if (((Main)Main.instance).soundEffectsOn) {
@@ -1512,14 +1512,14 @@ CandyBase.DebugLog ("LOADED SOLVED (" + countSolvedChars + "): " + _currentSolve
 				}
 			}
 
-			Tween backButtonInAnim = null;
+			Tween backButtonOutAnim = null;
 			foreach (DOTweenAnimation anim in GameObject.Find ("Back Button").GetComponents<DOTweenAnimation> ()) {
 				if (((string)anim.tween.id).Equals ("Back_OUT")) {
-					backButtonInAnim = anim.tween;
+					backButtonOutAnim = anim.tween;
 					break;
 				}
 			}
-			backButtonInAnim.SetDelay (0.2f).Restart ();
+			backButtonOutAnim.SetDelay (0.2f).Restart ();
 
 			base.SlideIn (direction, isCover, slideDuration, delay);
 		}

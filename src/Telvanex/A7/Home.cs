@@ -107,7 +107,7 @@ namespace Telvanex.A7
 
         }
 
-        #region CandyScreenOverride
+        #region CandySceneOverride
 
         public override void SlideIn(CandySlideDirection direction, bool isCover = false, float slideDuration = -1.0f, float delay = 0.0f)
         {

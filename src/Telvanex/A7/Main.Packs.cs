@@ -383,7 +383,7 @@ namespace Telvanex.A7
         }
         public SOUP_COLORS SoupForPack(PACK_CAFES pack)
         {
-            var soupForPackTeam = SOUP_COLORS.SOUP_RED;
+            var soupForPack = SOUP_COLORS.SOUP_RED;
             switch (pack)
             {
                 case PACK_CAFES.CAFE_AMERICAN:
@@ -399,7 +399,7 @@ namespace Telvanex.A7
                 case PACK_CAFES.CAFE_INDONESIAN:
                 case PACK_CAFES.CAFE_MOROCCAN:
                 case PACK_CAFES.CAFE_ETHIOPIAN:
-                    soupForPackTeam = SOUP_COLORS.SOUP_RED;
+                    soupForPack = SOUP_COLORS.SOUP_RED;
                     break;
                 case PACK_CAFES.CAFE_MEXICAN:
                 case PACK_CAFES.CAFE_GREEK:
@@ -411,7 +411,7 @@ namespace Telvanex.A7
                 case PACK_CAFES.CAFE_VIETNAMESE:
                 case PACK_CAFES.CAFE_MONGOLIAN:
                 case PACK_CAFES.CAFE_AFGHAN:
-                    soupForPackTeam = SOUP_COLORS.SOUP_BROWN;
+                    soupForPack = SOUP_COLORS.SOUP_BROWN;
                     break;
                 case PACK_CAFES.CAFE_CHINESE:
                 case PACK_CAFES.CAFE_JAPANESE:
@@ -420,30 +420,30 @@ namespace Telvanex.A7
                 case PACK_CAFES.CAFE_KOREAN:
                 case PACK_CAFES.CAFE_PERSIAN:
                 case PACK_CAFES.CAFE_FILIPINO:
-                    soupForPackTeam = SOUP_COLORS.SOUP_YELLOW;
+                    soupForPack = SOUP_COLORS.SOUP_YELLOW;
                     break;
             }
             
-            return soupForPackTeam;
+            return soupForPack;
         }
 
         public PACK_MUSIC MusicForPack(PACK_CAFES pack)
         {
-            var musikForPack = PACK_MUSIC.MUSIC_GENERAL;
+            var musicForPack = PACK_MUSIC.MUSIC_GENERAL;
             switch (pack)
             {
                 case PACK_CAFES.CAFE_AMERICAN:
                 case PACK_CAFES.CAFE_CANADIAN:
                 case PACK_CAFES.CAFE_FRENCH:
-                    musikForPack = PACK_MUSIC.MUSIC_GENERAL;
+                    musicForPack = PACK_MUSIC.MUSIC_GENERAL;
                     break;
                 case PACK_CAFES.CAFE_ITALIAN:
                 case PACK_CAFES.CAFE_GREEK:
                 case PACK_CAFES.CAFE_ARGENTINE:
-                    musikForPack = PACK_MUSIC.MUSIC_MEDITERRANEAN;
+                    musicForPack = PACK_MUSIC.MUSIC_MEDITERRANEAN;
                     break;
                 case PACK_CAFES.CAFE_MEXICAN:
-                    musikForPack = PACK_MUSIC.MUSIC_MEXICAN;
+                    musicForPack = PACK_MUSIC.MUSIC_MEXICAN;
                     break;
                 case PACK_CAFES.CAFE_CHINESE:
                 case PACK_CAFES.CAFE_JAPANESE:
@@ -452,45 +452,45 @@ namespace Telvanex.A7
                 case PACK_CAFES.CAFE_VIETNAMESE:
                 case PACK_CAFES.CAFE_MONGOLIAN:
                 case PACK_CAFES.CAFE_INDONESIAN:
-                    musikForPack = PACK_MUSIC.MUSIC_ASIAN;
+                    musicForPack = PACK_MUSIC.MUSIC_ASIAN;
                     break;
                 case PACK_CAFES.CAFE_BRITISH:
-                    musikForPack = PACK_MUSIC.MUSIC_BRITISH;
+                    musicForPack = PACK_MUSIC.MUSIC_BRITISH;
                     break;
                 case PACK_CAFES.CAFE_AUSTRALIAN:
-                    musikForPack = PACK_MUSIC.MUSIC_AUSTRALIAN;
+                    musicForPack = PACK_MUSIC.MUSIC_AUSTRALIAN;
                     break;
                 case PACK_CAFES.CAFE_CUBAN:
                 case PACK_CAFES.CAFE_PERUVIAN:
                 case PACK_CAFES.CAFE_FILIPINO:
-                    musikForPack = PACK_MUSIC.MUSIC_LATIN_1;
+                    musicForPack = PACK_MUSIC.MUSIC_LATIN_1;
                     break;
                 case PACK_CAFES.CAFE_GERMAN:
-                    musikForPack = PACK_MUSIC.MUSIC_GERMAN;
+                    musicForPack = PACK_MUSIC.MUSIC_GERMAN;
                     break;
                 case PACK_CAFES.CAFE_SPANISH:
                 case PACK_CAFES.CAFE_BRAZILIAN:
-                    musikForPack = PACK_MUSIC.MUSIC_LATIN_2;
+                    musicForPack = PACK_MUSIC.MUSIC_LATIN_2;
                     break;
                 case PACK_CAFES.CAFE_JAMAICAN:
-                    musikForPack = PACK_MUSIC.MUSIC_JAMAICAN;
+                    musicForPack = PACK_MUSIC.MUSIC_JAMAICAN;
                     break;
                 case PACK_CAFES.CAFE_INDIAN:
-                    musikForPack = PACK_MUSIC.MUSIC_INDIAN;
+                    musicForPack = PACK_MUSIC.MUSIC_INDIAN;
                     break;
                 case PACK_CAFES.CAFE_LEBANESE:
                 case PACK_CAFES.CAFE_TURKISH:
                 case PACK_CAFES.CAFE_PERSIAN:
                 case PACK_CAFES.CAFE_MOROCCAN:
                 case PACK_CAFES.CAFE_AFGHAN:
-                    musikForPack = PACK_MUSIC.MUSIC_MIDDLE_EASTERN;
+                    musicForPack = PACK_MUSIC.MUSIC_MIDDLE_EASTERN;
                     break;
                 case PACK_CAFES.CAFE_ETHIOPIAN:
-                    musikForPack = PACK_MUSIC.MUSIC_AFRICAN;
+                    musicForPack = PACK_MUSIC.MUSIC_AFRICAN;
                     break;
             }
 
-            return musikForPack;
+            return musicForPack;
         }
 
         // PROGRESSION

@@ -50,20 +50,20 @@ namespace Telvanex.A7
 			set {
 				_enabled = value;
 				
-				// Despite the name, faded_white is fully opaque. Locked text uses 20% alpha; the
+				// Unlocked parts are opaque white. Locked text uses 20% alpha; the
 				// flag and action icon use 15%.
-				Color faded_white = new Color (1.0f, 1.0f, 1.0f, 1.00f);
+				Color white = new Color (1.0f, 1.0f, 1.0f, 1.00f);
 				Color yellow_highlight = new Color (1.0f, 1.0f, 0, 1.00f);
 				Color fade_out_white = new Color (1.0f, 1.0f, 1.0f, 0.20f);
-				Color fade_out_white2 = new Color (1.0f, 1.0f, 1.0f, 0.15f);
+				Color fade_out_white_icon = new Color (1.0f, 1.0f, 1.0f, 0.15f);
 				
 				foreach (Transform child in transform) {
 					
 					if (child.gameObject.name.Equals ("Pack Icon Flag")) {
 						if (_enabled) {
-							child.GetComponent<Image> ().color = faded_white;
+							child.GetComponent<Image> ().color = white;
 						} else {
-							child.GetComponent<Image> ().color = fade_out_white2;
+							child.GetComponent<Image> ().color = fade_out_white_icon;
 						}
 					} else if (child.gameObject.name.Equals ("Pack Title")) {
 						if (_enabled) {
@@ -73,26 +73,26 @@ namespace Telvanex.A7
 						}
 					} else if (child.gameObject.name.Equals ("Pack Max Letters")) {
 						if (_enabled) {
-							child.GetComponent<Text> ().color = faded_white;
+							child.GetComponent<Text> ().color = white;
 						} else {
 							child.GetComponent<Text> ().color = fade_out_white;
 						}
 					} else if (child.gameObject.name.Equals ("Pack Experience")) {
 						if (_enabled) {
-							child.GetComponent<Text> ().color = faded_white;
+							child.GetComponent<Text> ().color = white;
 						} else {
 							child.GetComponent<Text> ().color = fade_out_white;
 						}
 					} else if (child.gameObject.name.Equals ("Pack Action Icon")) {
 						if (_enabled) {
 							child.GetComponent<Image> ().sprite = PackSelect.instance.playSprite;
-							child.GetComponent<Image> ().color = faded_white;
+							child.GetComponent<Image> ().color = white;
 						} else {
 							child.GetComponent<Image> ().sprite = PackSelect.instance.lockSprite;
-							child.GetComponent<Image> ().color = fade_out_white2;
+							child.GetComponent<Image> ().color = fade_out_white_icon;
 						}
 					} else if (_enabled) {						
-						child.GetComponent<Image> ().color = faded_white;
+						child.GetComponent<Image> ().color = white;
 					} else {
 						child.GetComponent<Image> ().color = fade_out_white;
 					}

@@ -53,12 +53,12 @@ namespace Telvanex.A7
 		public void InitPrices(Dictionary<string, Dictionary<string, string>> priceList)
 		{
 			// iap1's price is the baseline for every saving below.
-			float a = float.Parse(priceList["com.telvanex.apollo7.iap1"]["price"]);
+			float iap1Price = float.Parse(priceList[Main.IAP1]["price"]);
 			foreach(Text t in _10Hints.GetComponentsInChildren<Text>())
 			{
 				if(t.name.Equals("Price Text"))
 				{
-					t.text = priceList["com.telvanex.apollo7.iap1"]["localizedPrice"];
+					t.text = priceList[Main.IAP1]["localizedPrice"];
 					break;
 				}
 			}
@@ -66,15 +66,15 @@ namespace Telvanex.A7
 			{
 				if(t.name.Equals("Price Text"))
 				{
-					t.text = priceList["com.telvanex.apollo7.iap2"]["localizedPrice"];
+					t.text = priceList[Main.IAP2]["localizedPrice"];
 				}
 				else if(t.name.Equals("Subtext"))
 				{
-					float c = float.Parse(priceList["com.telvanex.apollo7.iap2"]["price"]);
+					float price = float.Parse(priceList[Main.IAP2]["price"]);
 					// 4.5 is 45 hints divided by 10 hints. Example: iap1 at 0.99 gives 4.455; iap2
 					// at 2.99 gives (4.455 - 2.99) / 4.455 = 0.329, shown as 33%.
-					float minhints = a * 4.5f;
-					int percent = Mathf.RoundToInt(100 * ((minhints - c) / minhints));
+					float iap1Cost = iap1Price * 4.5f;
+					int percent = Mathf.RoundToInt(100 * ((iap1Cost - price) / iap1Cost));
 					t.text = "" + percent + "% more FREE! Removes ads!";
 				}
 			}
@@ -82,13 +82,13 @@ namespace Telvanex.A7
 			{
 				if(t.name.Equals("Price Text"))
 				{
-					t.text = priceList["com.telvanex.apollo7.iap3"]["localizedPrice"];
+					t.text = priceList[Main.IAP3]["localizedPrice"];
 				}
 				else if(t.name.Equals("Subtext"))
 				{
-					float c = float.Parse(priceList["com.telvanex.apollo7.iap3"]["price"]);
-					float minhints = a * 12.5f;
-					int percent = Mathf.RoundToInt(100 * ((minhints - c) / minhints));
+					float price = float.Parse(priceList[Main.IAP3]["price"]);
+					float iap1Cost = iap1Price * 12.5f;
+					int percent = Mathf.RoundToInt(100 * ((iap1Cost - price) / iap1Cost));
 					t.text = "" + percent + "% more FREE! Removes ads!";
 				}
 			}
@@ -96,13 +96,13 @@ namespace Telvanex.A7
 			{
 				if(t.name.Equals("Price Text"))
 				{
-					t.text = priceList["com.telvanex.apollo7.iap4"]["localizedPrice"];
+					t.text = priceList[Main.IAP4]["localizedPrice"];
 				}
 				else if(t.name.Equals("Subtext"))
 				{
-					float c = float.Parse(priceList["com.telvanex.apollo7.iap4"]["price"]);
-					float minhints = a * 20f;
-					int percent = Mathf.RoundToInt(100 * ((minhints - c) / minhints));
+					float price = float.Parse(priceList[Main.IAP4]["price"]);
+					float iap1Cost = iap1Price * 20f;
+					int percent = Mathf.RoundToInt(100 * ((iap1Cost - price) / iap1Cost));
 					t.text = "" + percent + "% more FREE! Removes ads!";
 				}
 			}
@@ -110,13 +110,13 @@ namespace Telvanex.A7
 			{
 				if(t.name.Equals("Price Text"))
 				{
-					t.text = priceList["com.telvanex.apollo7.iap5"]["localizedPrice"];
+					t.text = priceList[Main.IAP5]["localizedPrice"];
 				}
 				else if(t.name.Equals("Subtext"))
 				{
-					float c = float.Parse(priceList["com.telvanex.apollo7.iap5"]["price"]);
-					float minhints = a * 55f;
-					int percent = Mathf.RoundToInt(100 * ((minhints - c) / minhints));
+					float price = float.Parse(priceList[Main.IAP5]["price"]);
+					float iap1Cost = iap1Price * 55f;
+					int percent = Mathf.RoundToInt(100 * ((iap1Cost - price) / iap1Cost));
 					t.text = "" + percent + "% more FREE! Removes ads!";
 				}
 			}
