@@ -160,17 +160,17 @@ namespace Telvanex.A7 {
 			_dragging = false;
 			_wasTouched = false;
 			bezierPoints = new List<Vector3> ();
-			_noodle = (Noodle)GameObject.Find ("Noodle").GetComponent (typeof(Noodle));
+			_noodle = GameObject.Find ("Noodle").GetComponent<Noodle> ();
 
 			_soupPlateSpriteRenderer = GameObject.Find ("Soup Bowl").GetComponent<SpriteRenderer> ();
 			foreach (DOTweenAnimation anim in GameObject.Find ("Soup Bowl").GetComponents<DOTweenAnimation> ()) {
-				if (((string)anim.tween.id).Equals ("Soup_IN")) {
+				if (anim.tween.id.Equals ("Soup_IN")) {
 					_soupTweenIn = anim.tween;
 					break;
 				}
 			}
 			foreach (DOTweenAnimation anim in GameObject.Find ("JP's Hand").GetComponents<DOTweenAnimation> ()) {
-				if (((string)anim.tween.id).Equals ("JP_IN")) {
+				if (anim.tween.id.Equals ("JP_IN")) {
 					_handTweenIn = anim.tween;
 					break;
 				}
@@ -434,7 +434,7 @@ CandyBase.DebugLog ("LOADED SOLVED (" + countSolved + "): " + _currentSolved + "
 				float y = sinValue * _noodlePositionRadius;
 
 				noodle.transform.localPosition = new Vector3 (x, y, 0.0f);
-				_currentSoupNoodles.Add ((SoupNoodle)noodle.GetComponent (typeof(SoupNoodle)));
+				_currentSoupNoodles.Add (noodle.GetComponent<SoupNoodle> ());
 
 				angleMultiplier++;
 
@@ -629,7 +629,7 @@ CandyBase.DebugLog ("LOADED SOLVED (" + countSolved + "): " + _currentSolved + "
 				float x = startX + (i * letterBoxWidth);
 
 				answerBox.transform.localPosition = new Vector3 (x, startY, 0.0f);
-				returnArray [i] = (AnswerBox)answerBox.GetComponent (typeof(AnswerBox));
+				returnArray [i] = answerBox.GetComponent<AnswerBox> ();
 				returnArray [i].isKeyword = isKeyword;
 				returnArray [i].order = i;
 				returnArray [i].Init ();
@@ -697,7 +697,7 @@ CandyBase.DebugLog ("LOADED SOLVED (" + countSolved + "): " + _currentSolved + "
 		public void CheckNoodleTouch (Vector3 position) {
 			string levelKey = "pack" + LevelSelect.instance.currentPack + "level" + currentLevel;
 			// The first touch in a level marks it started and logs the start event once.
-			if (!((bool)Main.MainInstance().gameState[levelKey]["levelStarted"].AsBool)) {
+			if (!Main.MainInstance().gameState[levelKey]["levelStarted"].AsBool) {
 				Main.MainInstance ().gameState [levelKey] ["levelStarted"] = "true";
 				int allLevelsCountDisplay = Main.MainInstance ().LevelsCountAtPackAndLevel (LevelSelect.instance.currentPack, currentLevel);
 				CandyBase.LogFlurryEventWithParameters ("Progress - Level Started", new Dictionary<string,string> { { "Level", "" + (allLevelsCountDisplay + 1) } });
@@ -706,7 +706,7 @@ CandyBase.DebugLog ("LOADED SOLVED (" + countSolved + "): " + _currentSolved + "
 			_dragging = true;
 			foreach (Transform child in _noodleCanvas.transform) {
 				if (child.gameObject.name.Equals ("SoupNoodle(Clone)")) {
-					SoupNoodle noodle = (SoupNoodle)child.gameObject.GetComponent (typeof(SoupNoodle));
+					SoupNoodle noodle = child.gameObject.GetComponent<SoupNoodle> ();
 					if (!noodle.touched) {
 						noodle.CheckTouched (position);
 					}
@@ -793,7 +793,7 @@ CandyBase.DebugLog ("LOADED SOLVED (" + countSolved + "): " + _currentSolved + "
 
 			foreach (Transform child in _noodleCanvas.transform) {
 				if (child.gameObject.name.Equals ("SoupNoodle(Clone)")) {
-					SoupNoodle noodle = (SoupNoodle)child.gameObject.GetComponent (typeof(SoupNoodle));
+					SoupNoodle noodle = child.gameObject.GetComponent<SoupNoodle> ();
 					noodle.touched = false;
 				}
 			}
@@ -915,9 +915,8 @@ CandyBase.DebugLog ("LOADED SOLVED (" + countSolved + "): " + _currentSolved + "
 					// animation.
 					foreach (SoupNoodle n in SwipeWarn.instance.soupCanvas.GetComponentsInChildren<SoupNoodle>()) {
 						if (n.letterOrder == noodle.letterOrder) {
-							GameObject n2 = n.gameObject;
-							n2.transform.localPosition = new Vector3 (x, y, 0.0f);
-							n2.transform.localRotation = noodle.nextRotation;
+							n.transform.localPosition = new Vector3 (x, y, 0.0f);
+							n.transform.localRotation = noodle.nextRotation;
 							break;
 						}
 					}
@@ -1146,9 +1145,9 @@ CandyBase.DebugLog ("LOADED SOLVED (" + countSolved + "): " + _currentSolved + "
 							}
 							superlative.GetComponent<RectTransform> ().sizeDelta = new Vector2 (newWidth, newHeight);
 
-							CandyBase.GameWait (.5f, gameObject, new Action (IncrementSophistication));
+							CandyBase.GameWait (.5f, gameObject, IncrementSophistication);
 							foreach (DOTweenAnimation anim in superlativePoints.GetComponentsInChildren<DOTweenAnimation> ()) {
-								if (((string)anim.tween.id).Equals ("superlativeFade_OUT_NEXT")) {
+								if (anim.tween.id.Equals ("superlativeFade_OUT_NEXT")) {
 									// The level increments only when the summary finishes fading.
 									// Clearing the shortcut flag stops a late tap from
 									// incrementing again.
@@ -1182,7 +1181,7 @@ CandyBase.DebugLog ("LOADED SOLVED (" + countSolved + "): " + _currentSolved + "
 				CryptoPlayerPrefs.Save ();
 				Main.MainInstance ().totalSophistication = CryptoPlayerPrefs.GetInt ("totalSophistication");
 				_sophisticationUpdated = true;
-				CandyBase.GameWait (0.25f, gameObject, new Action (IncrementSophisticationByOne));
+				CandyBase.GameWait (0.25f, gameObject, IncrementSophisticationByOne);
 			}
 		}
 
@@ -1191,7 +1190,7 @@ CandyBase.DebugLog ("LOADED SOLVED (" + countSolved + "): " + _currentSolved + "
 			_currentSophistication++;
 			GameObject.Find ("Experience Points").GetComponent<UnityEngine.UI.Text> ().text = "" + _currentSophistication + "pt" + (_currentSophistication == 1 ? "" : "s");
 			if (_sophisticationAnimating > 0) {
-				CandyBase.GameWait (0.25f, gameObject, new Action (IncrementSophisticationByOne));
+				CandyBase.GameWait (0.25f, gameObject, IncrementSophisticationByOne);
 			}
 		}
 
@@ -1461,7 +1460,7 @@ CandyBase.DebugLog ("LOADED SOLVED (" + countSolved + "): " + _currentSolved + "
 				PlayAudioClip (Resources.Load <AudioClip> ("Sounds/a7_sndPlus" + (_hintsAnimatedSoFar > 7 ? 7 : _hintsAnimatedSoFar)));
 			}
 			if (_hintsAnimating > 0) {
-				CandyBase.GameWait (0.3f, _hintButton, new Action (PlusOneAgain));
+				CandyBase.GameWait (0.3f, _hintButton, PlusOneAgain);
 			} else {
 				CryptoPlayerPrefs.Save ();
 			}
@@ -1479,7 +1478,7 @@ CandyBase.DebugLog ("LOADED SOLVED (" + countSolved + "): " + _currentSolved + "
 		public override void SlideIn (CandySlideDirection direction, bool isCover = false, float slideDuration = -1.0f, float delay = 0.0f) {
 			DOTweenAnimation handEndAnim = null;
 			foreach (DOTweenAnimation anim in _jpHand.GetComponents<DOTweenAnimation> ()) {
-				if (((string)anim.tween.id).Equals ("JP_IN")) {
+				if (anim.tween.id.Equals ("JP_IN")) {
 					handEndAnim = anim;
 					break;
 				}
@@ -1490,7 +1489,7 @@ CandyBase.DebugLog ("LOADED SOLVED (" + countSolved + "): " + _currentSolved + "
 
 			DOTweenAnimation bowlEndAnim = null;
 			foreach (DOTweenAnimation anim in _soupBowl.GetComponents<DOTweenAnimation> ()) {
-				if (((string)anim.tween.id).Equals ("Soup_OUT")) {
+				if (anim.tween.id.Equals ("Soup_OUT")) {
 					bowlEndAnim = anim;
 					break;
 				}
@@ -1514,7 +1513,7 @@ CandyBase.DebugLog ("LOADED SOLVED (" + countSolved + "): " + _currentSolved + "
 
 			Tween backButtonOutAnim = null;
 			foreach (DOTweenAnimation anim in GameObject.Find ("Back Button").GetComponents<DOTweenAnimation> ()) {
-				if (((string)anim.tween.id).Equals ("Back_OUT")) {
+				if (anim.tween.id.Equals ("Back_OUT")) {
 					backButtonOutAnim = anim.tween;
 					break;
 				}
@@ -1540,28 +1539,28 @@ CandyBase.DebugLog ("LOADED SOLVED (" + countSolved + "): " + _currentSolved + "
 			if (GameObject.Find ("Stir Button") != null) {
 				Tween stirButtonOutAnim = null;
 				foreach (DOTweenAnimation anim in GameObject.Find ("Stir Button").GetComponents<DOTweenAnimation> ()) {
-					if (((string)anim.tween.id).Equals ("Stir_OUT")) {
+					if (anim.tween.id.Equals ("Stir_OUT")) {
 						stirButtonOutAnim = anim.tween;
 						break;
 					}
 				}
 				Tween hintButtonOutAnim = null;
 				foreach (DOTweenAnimation anim in GameObject.Find ("Hint Button").GetComponents<DOTweenAnimation> ()) {
-					if (((string)anim.tween.id).Equals ("Hint_OUT")) {
+					if (anim.tween.id.Equals ("Hint_OUT")) {
 						hintButtonOutAnim = anim.tween;
 						break;
 					}
 				}
 				Tween menuButtonOutAnim = null;
 				foreach (DOTweenAnimation anim in GameObject.Find ("Menu Button").GetComponents<DOTweenAnimation> ()) {
-					if (((string)anim.tween.id).Equals ("Menu_OUT")) {
+					if (anim.tween.id.Equals ("Menu_OUT")) {
 						menuButtonOutAnim = anim.tween;
 						break;
 					}
 				}
 				Tween storeButtonOutAnim = null;
 				foreach (DOTweenAnimation anim in GameObject.Find ("Store Button").GetComponents<DOTweenAnimation> ()) {
-					if (((string)anim.tween.id).Equals ("Store_OUT")) {
+					if (anim.tween.id.Equals ("Store_OUT")) {
 						storeButtonOutAnim = anim.tween;
 						break;
 					}

@@ -402,16 +402,14 @@ namespace Telvanex.A7
 					sec = (19 - h) * 60 * 60 - m * 60 + UnityEngine.Random.Range(0, 60 * 60);
 				}
 
-				int shallowNotificationID = -1;
-				shallowNotificationID = Singleton<AndroidNotificationManager>.Instance.ScheduleLocalNotification("Letter Soup", shallowMessage, sec);
+				int shallowNotificationID = Singleton<AndroidNotificationManager>.Instance.ScheduleLocalNotification("Letter Soup", shallowMessage, sec);
 				CryptoPlayerPrefs.SetInt("shallowNotificationID", shallowNotificationID);
 			}
 
 			// deep notification
 			if (deepMessage.Length > 0)
 			{
-				int deepNotificationID = -1;
-				deepNotificationID = Singleton<AndroidNotificationManager>.Instance.ScheduleLocalNotification("Letter Soup", deepMessage, tempDeeperTime);
+				int deepNotificationID = Singleton<AndroidNotificationManager>.Instance.ScheduleLocalNotification("Letter Soup", deepMessage, tempDeeperTime);
 				// Save and store the deep notifications's date and ID in the player prefs
 				CryptoPlayerPrefs.SetString("deepNotificationDate", DateTime.UtcNow.AddSeconds(tempDeeperTime).ToString());
 				CryptoPlayerPrefs.SetInt("deepNotificationID", deepNotificationID);
