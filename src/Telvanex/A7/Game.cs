@@ -422,7 +422,7 @@ CandyBase.DebugLog ("LOADED SOLVED (" + countSolved + "): " + _currentSolved + "
 
 				// Letters tilt in alternating directions by a random angle of up to 12 degrees.
 				// Even positions lean negative and odd positions lean positive.
-				float rotation = 0.0f + ((letterCount % 2 == 0 ? -1.0f : 1.0f) * (12.0f * UnityEngine.Random.Range (0, 100) / 100.0f));
+				float rotation = (letterCount % 2 == 0 ? -1.0f : 1.0f) * (12.0f * UnityEngine.Random.Range (0, 100) / 100.0f);
 				noodle.transform.localRotation = Quaternion.Euler (new Vector3 (0.0f, 0.0f, rotation));
 
 				float currentAngleAtStep = currentAngle + (angleChange * angleMultiplier);
@@ -786,7 +786,7 @@ CandyBase.DebugLog ("LOADED SOLVED (" + countSolved + "): " + _currentSolved + "
 						}
 					}
 				} else {
-					_previouslyGuessedWord = "" + currentWord;
+					_previouslyGuessedWord = currentWord;
 				}
 			}
 			currentWord = string.Empty;
@@ -903,7 +903,7 @@ CandyBase.DebugLog ("LOADED SOLVED (" + countSolved + "): " + _currentSolved + "
 					float x = cosValue * _noodlePositionRadius;
 					float y = sinValue * _noodlePositionRadius;
 
-					float rotation = 0.0f + ((angleMultiplier % 2 == 0 ? -1.0f : 1.0f) * (12.0f * UnityEngine.Random.Range (0, 100) / 100.0f));
+					float rotation = (angleMultiplier % 2 == 0 ? -1.0f : 1.0f) * (12.0f * UnityEngine.Random.Range (0, 100) / 100.0f);
 					noodle.nextRotation = Quaternion.Euler (new Vector3 (0.0f, 0.0f, rotation));
 
 					noodle.StirAndPopToPosition (new Vector3 (x, y, 0.0f));

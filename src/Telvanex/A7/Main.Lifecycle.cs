@@ -378,8 +378,8 @@ namespace Telvanex.A7
 			int m = DateTime.Now.Minute; // gets mins in hour
 			int sec = 0; // seconds till notify
 
-			// 3 day deep notification
-			int tempDeeperTime = 169200 + UnityEngine.Random.Range(0, 7200); // ((60*60)*47) = 2 days and 23 hours
+			// deep notification in 47 to 49 hours
+			int deepSeconds = 169200 + UnityEngine.Random.Range(0, 7200); // ((60*60)*47) = 1 day and 23 hours
 			
 			if (shallowMessage.Length > 0)
 			{
@@ -409,16 +409,16 @@ namespace Telvanex.A7
 			// deep notification
 			if (deepMessage.Length > 0)
 			{
-				int deepNotificationID = Singleton<AndroidNotificationManager>.Instance.ScheduleLocalNotification("Letter Soup", deepMessage, tempDeeperTime);
+				int deepNotificationID = Singleton<AndroidNotificationManager>.Instance.ScheduleLocalNotification("Letter Soup", deepMessage, deepSeconds);
 				// Save and store the deep notifications's date and ID in the player prefs
-				CryptoPlayerPrefs.SetString("deepNotificationDate", DateTime.UtcNow.AddSeconds(tempDeeperTime).ToString());
+				CryptoPlayerPrefs.SetString("deepNotificationDate", DateTime.UtcNow.AddSeconds(deepSeconds).ToString());
 				CryptoPlayerPrefs.SetInt("deepNotificationID", deepNotificationID);
 			}
 
 			CryptoPlayerPrefs.Save();
 
 			CandyBase.DebugLog("Shallow notification in " + sec + " seconds will be: \n" + shallowMessage + "\n");
-			CandyBase.DebugLog("Deep notification in " + tempDeeperTime + " seconds will be: \n" + deepMessage + "\n");
+			CandyBase.DebugLog("Deep notification in " + deepSeconds + " seconds will be: \n" + deepMessage + "\n");
 		}
 
 		protected override void CancelNotifications()
